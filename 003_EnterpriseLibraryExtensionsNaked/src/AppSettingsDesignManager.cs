@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
+
+namespace EnterpriseLibraryExtensions.NakedNode
+{
+    /// <summary>
+    /// Presents the appSettings section as an "Application Settings" key/value node and writes it
+    /// back on save.
+    /// </summary>
+    public class AppSettingsDesignManager : NakedNodeDesignManager
+    {
+        public override void Register(IServiceProvider serviceProvider)
+        {
+            base.Register(serviceProvider);
+            AppSettingsCommandRegistrar commandRegistrar = new AppSettingsCommandRegistrar(serviceProvider);
+            commandRegistrar.Register();
+        }
+
+        protected override void OpenCore(IServiceProvider serviceProvider, ConfigurationApplicationNode rootNode, System.Configuration.ConfigurationSection section)
+        {
+            // A section with no source file is not in the configuration file being edited, so no
+            // node is created for it.
+            if (section.ElementInformation.Source == null) return;
+
+            base.OpenCore(serviceProvider, rootNode, section);
+            if (((AppSettingsSection)section).Settings != null)
+            {
+                KeyValueCollectionNode kvcn = new KeyValueCollectionNode((AppSettingsSection)section);
+                kvcn.Name = "Application Settings";
+                rootNode.AddNode(kvcn);
+            }
+        }
+
+        public override void Save(IServiceProvider serviceProvider)
+        {
+            // Opens the edited application's configuration file again instead of the design-time
+            // configuration, and writes the node contents into its appSettings section.
+            ExeConfigurationFileMap ecfm = new ExeConfigurationFileMap();
+            ecfm.ExeConfigFilename = ServiceHelper.GetApplicationConfigurationFile(serviceProvider);
+            Configuration c = ConfigurationManager.OpenMappedExeConfiguration(ecfm, ConfigurationUserLevel.None);
+
+            AppSettingsSection sourceSection = c.GetSection("appSettings") as AppSettingsSection;
+            ConfigurationNode rootNode = ServiceHelper.GetCurrentRootNode(serviceProvider);
+            KeyValueCollectionNode collectionNode = rootNode.Hierarchy.FindNodeByType(typeof(KeyValueCollectionNode)) as KeyValueCollectionNode;
+
+            if (sourceSection != null && collectionNode != null)
+            {
+                // Keeps the section's external file attribute the same as the node's, so settings
+                // are written to the same file.
+                sourceSection.File = (string)collectionNode.TheObject.File;
+                collectionNode.CopyTo(sourceSection);
+            }
+            else if (collectionNode == null)
+            {
+                sourceSection.SectionInformation.RevertToParent();
+            }
+
+            // Minimal save mode writes only the values that differ from inherited configuration.
+            c.Save(ConfigurationSaveMode.Minimal);
+        }
+
+        protected override ConfigurationSectionInfo GetConfigurationSectionInfo(IServiceProvider serviceProvider)
+        {            
+            return new ConfigurationSectionInfo(null, null, "appSettings");
+        }
+
+        class AppSettingsCommandRegistrar : NakedNodeCommandRegistrar
+        {
+            public AppSettingsCommandRegistrar(IServiceProvider serviceProvider)
+                : base(serviceProvider)
+            {
+            }
+
+            public override void Register()
+            {
+                base.Register();
+                AddNakedNodeCommand("Application Settings", typeof(AppSettingsSection), typeof(ConfigurationApplicationNode), NodeMultiplicity.Single);
+            }
+        }
+    }
+}
