@@ -123,6 +123,11 @@ namespace EnterpriseLibraryExtensions.NakedNode
     /// </summary>
     public class NakedConfigurationNode<TConfigurationData> : NakedConfigurationNode where TConfigurationData : new()
     {
+        public NakedConfigurationNode()
+            : this(new TConfigurationData())
+        {
+        }
+
         public NakedConfigurationNode(TConfigurationData data)
             : base(data)
         {

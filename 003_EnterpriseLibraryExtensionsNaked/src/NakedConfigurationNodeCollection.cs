@@ -21,6 +21,10 @@ namespace EnterpriseLibraryExtensions.NakedNode
 		private List<TCollectionItem> _collection = new List<TCollectionItem>();
 		private bool CanClear = true;
 
+		public NakedConfigurationNodeCollection() : this(new TConfigurationData(), false)
+		{
+		}
+
 		public NakedConfigurationNodeCollection(TConfigurationData data, bool emitClear, bool canClear) : this(data, emitClear)
 		{
 			this.CanClear = canClear;

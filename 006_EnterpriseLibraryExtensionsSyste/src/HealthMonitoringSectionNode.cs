@@ -16,10 +16,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 		{
 		}
 
-		/// <summary>
-		/// This constructor does not pass data to base.
-		/// </summary>
 		public HealthMonitoringSectionNode(HealthMonitoringSection data)
+			: base(data)
 		{
 		}
 	}

@@ -13,9 +13,7 @@ using System.Collections;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.Validation;
 using EnterpriseLibraryExtensions.NakedNode;
-using EnterpriseLibraryExtensions.NakedNode.ContextActionCommands;
 using EnterpriseLibraryExtensions.NakedNode.Converters;
-using EnterpriseLibraryExtensions.NakedNode.EditorControls;
 
 namespace EnterpriseLibraryExtensions.SystemWeb
     {
