@@ -3,6 +3,8 @@ using System.Configuration;
 using System.IO;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
 
+[assembly: ConfigurationDesignManager(typeof(EnterpriseLibraryExtensions.EnvironmentalOverrides.EnvironmentalOverridesManager))]
+
 namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 {
     public class EnvironmentalOverridesManager : ConfigurationDesignManager

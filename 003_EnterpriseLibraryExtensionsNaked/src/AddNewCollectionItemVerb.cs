@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
 using System.Windows.Forms;
 
+[assembly: EnterpriseLibraryExtensions.ConfigDesignVerbExport(typeof(EnterpriseLibraryExtensions.NakedNode.AddNewCollectionItemVerb))]
+
 namespace EnterpriseLibraryExtensions.NakedNode
 {
     /// <summary>

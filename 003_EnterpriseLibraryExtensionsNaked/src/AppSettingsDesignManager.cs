@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
 
+[assembly: ConfigurationDesignManager(typeof(EnterpriseLibraryExtensions.NakedNode.AppSettingsDesignManager))]
+
 namespace EnterpriseLibraryExtensions.NakedNode
 {
     /// <summary>
@@ -20,9 +22,8 @@ namespace EnterpriseLibraryExtensions.NakedNode
 
         protected override void OpenCore(IServiceProvider serviceProvider, ConfigurationApplicationNode rootNode, System.Configuration.ConfigurationSection section)
         {
-            // A section with no source file is not in the configuration file being edited, so no
-            // node is created for it.
-            if (section.ElementInformation.Source == null) return;
+            // A section not present in the configuration file being edited gets no node.
+            if (!section.ElementInformation.IsPresent) return;
 
             base.OpenCore(serviceProvider, rootNode, section);
             if (((AppSettingsSection)section).Settings != null)

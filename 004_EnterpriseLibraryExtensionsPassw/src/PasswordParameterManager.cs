@@ -1,3 +1,5 @@
+[assembly: Microsoft.Practices.EnterpriseLibrary.Configuration.Design.ConfigurationDesignManager(typeof(EnterpriseLibraryExtensions.PasswordParameter.PasswordParameterManager))]
+
 namespace EnterpriseLibraryExtensions.PasswordParameter
 {
     using System;

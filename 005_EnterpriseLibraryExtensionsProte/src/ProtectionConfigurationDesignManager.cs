@@ -2,6 +2,8 @@ using System;
 using System.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
 
+[assembly: ConfigurationDesignManager(typeof(EnterpriseLibraryExtensions.Protection.ProtectionConfigurationDesignManager))]
+
 namespace EnterpriseLibraryExtensions.Protection 
 {
 	/// <summary>

@@ -25,6 +25,8 @@ using EnterpriseLibraryExtensions.NakedNode;
 
 using BuildProvider = System.Web.Configuration.BuildProvider;
 
+[assembly: ConfigurationDesignManager(typeof(EnterpriseLibraryExtensions.SystemWeb.SystemWebDesignManager))]
+
 namespace EnterpriseLibraryExtensions.SystemWeb
 {
     [Image(typeof(EventMappingCollectionNode))]
@@ -596,8 +598,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             if (nodeType == typeof(NakedConfigurationNode) ||
                nodeType == parentNode.GetType()) return null;
 
-            // skip non configured data (defaults not changed from project to project)
-            if (configuration is ConfigurationSection && ((ConfigurationSection)configuration).ElementInformation.Source == null) 
+            // skip sections not present in the edited file (defaults not changed from project to project)
+            if (configuration is ConfigurationSection && !((ConfigurationSection)configuration).ElementInformation.IsPresent) 
                 return null;
 
             // Every node type here must have a constructor that takes its data object. Otherwise

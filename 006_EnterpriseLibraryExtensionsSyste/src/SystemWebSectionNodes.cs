@@ -15,6 +15,8 @@ using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.Validation;
 using EnterpriseLibraryExtensions.NakedNode;
 using EnterpriseLibraryExtensions.NakedNode.Converters;
 
+[assembly: EnterpriseLibraryExtensions.ConfigDesignVerbExport(typeof(EnterpriseLibraryExtensions.SystemWeb.MsdnHyperlinkVerb))]
+
 namespace EnterpriseLibraryExtensions.SystemWeb
     {
     #region System Wide node

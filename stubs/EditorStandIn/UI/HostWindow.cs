@@ -30,7 +30,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI
 
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
-            split.SplitterDistance = 350;
             treeView.Dock = DockStyle.Fill;
             treeView.HideSelection = false;
             propertyGrid.Dock = DockStyle.Fill;
@@ -47,6 +46,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI
             menu.Items.Add(file);
 
             Controls.Add(split);
+            split.SplitterDistance = 350;
             Controls.Add(errorList);
             Controls.Add(menu);
             MainMenuStrip = menu;
