@@ -55,11 +55,15 @@ namespace EnterpriseLibraryExtensions.NakedNode
             }
             else if (collectionNode == null)
             {
-                sourceSection.SectionInformation.RevertToParent();
+                // Removing the section from this file reverts it to the parent; Mono does not
+                // implement SectionInformation.RevertToParent.
+                c.Sections.Remove("appSettings");
             }
 
             // Minimal save mode writes only the values that differ from inherited configuration.
-            c.Save(ConfigurationSaveMode.Minimal);
+            // Mono writes a collection's <clear/> only in Full mode, so a section that emits one
+            // is saved in full (only this section is loaded, so no other is rewritten).
+            c.Save(collectionNode != null && sourceSection.Settings.EmitClear ? ConfigurationSaveMode.Full : ConfigurationSaveMode.Minimal);
         }
 
         protected override ConfigurationSectionInfo GetConfigurationSectionInfo(IServiceProvider serviceProvider)

@@ -458,8 +458,10 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                         else // the node does not exist, the value should be set as default
                         {
                             // A section with no node in the tree is reverted to its parent, so it
-                            // drops out of this file and the inherited value applies again.
-                            section.SectionInformation.RevertToParent();
+                            // drops out of this file and the inherited value applies again; it is
+                            // removed from the file, as Mono does not implement
+                            // SectionInformation.RevertToParent.
+                            sysWeb.Sections.Remove(section.SectionInformation.Name);
                         }
                     }
                 }

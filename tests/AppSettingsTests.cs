@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Linq;
+using EnterpriseLibraryExtensions.NakedNode;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.Validation;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI;
+using Xunit;
+
+namespace EnterpriseLibraryExtensions.Tests
+{
+    public class AppSettingsTests
+    {
+        private static KeyValueCollectionNode Open(string appSettings)
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(appSettings));
+            return (KeyValueCollectionNode)host.Hierarchy.RootNode.Nodes["Application Settings"];
+        }
+
+        [Fact]
+        public void ItemsAddedRemovedAndEditedInTheHostReachTheFile()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /><add key=\"second\" value=\"2\" /></appSettings>");
+            EditorHost host = HostDriver.Start(file);
+            ConfigurationNode node = host.Hierarchy.RootNode.Nodes["Application Settings"];
+
+            HostDriver.Click(host, node, "Add new Item");
+            HostDriver.Click(host, node, "Remove 0. first");
+            HostDriver.Row(node, "1. ", "Key").SetValue(node, "third");
+            HostDriver.Row(node, "1. third", "Value").SetValue(node, "3");
+            HostDriver.Row(node, "(behaviour)", "InheritCollectionItems").SetValue(node, false);
+            Assert.Empty(host.Save());
+
+            XElement appSettings = XDocument.Load(file).Root.Element("appSettings");
+            Assert.Equal(new[] { "clear", "add", "add" }, appSettings.Elements().Select(e => e.Name.LocalName));
+            Assert.Equal(new[] { "second=2", "third=3" }, appSettings.Elements("add").Select(e => (string)e.Attribute("key") + "=" + (string)e.Attribute("value")));
+        }
+    
+        [Fact]
+        public void RemovingAnItemRenumbersTheOthers()
+        {
+            KeyValueCollectionNode node = Open("<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /><add key=\"c\" value=\"3\" /></appSettings>");
+
+            node.RemoveCollectionItem(node.Collection[1]);
+
+            Assert.Equal(new[] { "0. a", "1. c" }, node.Collection.Cast<object>().Select(item => node.GetCollectionItemHeader(node.Collection, item)));
+        }
+
+        [Fact]
+        public void InheritingCollectionItemsDropsTheClearThatTheFileHad()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><clear /><add key=\"a\" value=\"1\" /></appSettings>");
+            EditorHost host = HostDriver.Start(file);
+            ConfigurationNode node = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            PropertyDescriptor inherit = HostDriver.Row(node, "(behaviour)", "InheritCollectionItems");
+            Assert.Equal(false, inherit.GetValue(node));
+
+            inherit.SetValue(node, true);
+            Assert.Empty(host.Save());
+
+            Assert.Equal(new[] { "add" }, XDocument.Load(file).Root.Element("appSettings").Elements().Select(e => e.Name.LocalName));
+        }
+
+        [Fact]
+        public void ValidationReportsDuplicateAndEmptyKeysOnTheNode()
+        {
+            KeyValueCollectionNode node = Open("<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /></appSettings>");
+            HostDriver.Row(node, "1. b", "Key").SetValue(node, "a");
+            node.AddCollectionItem();
+            node.AddCollectionItem();
+            List<ValidationError> errors = new List<ValidationError>();
+
+            node.Validate(errors);
+
+            Assert.All(errors, error => Assert.Same(node, error.InvalidItem));
+            Assert.Equal(new[] { "Duplicate key (key = 'a').", "Duplicate key (key = '')." }, errors.Select(error => error.Message));
+        }
+    }
+}

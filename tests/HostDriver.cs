@@ -1,0 +1,40 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI;
+
+namespace EnterpriseLibraryExtensions.Tests
+{
+    /// <summary>
+    /// Drives the host as a user does: the node's menu and the grid's property descriptors.
+    /// </summary>
+    internal static class HostDriver
+    {
+        public static EditorHost Start(string file)
+        {
+            EditorHost host = new EditorHost();
+            host.Open(file);
+            return host;
+        }
+
+        public static string[] MenuOf(EditorHost host, ConfigurationNode node)
+        {
+            return host.Window.BuildNodeMenu(node).Items.Cast<ToolStripItem>().Select(item => item.Text).ToArray();
+        }
+
+        public static void Click(EditorHost host, ConfigurationNode node, string text)
+        {
+            host.Window.BuildNodeMenu(node).Items.Cast<ToolStripItem>().Single(item => item.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// The grid row of that name in that category, as the grid gets it for the selected node.
+        /// </summary>
+        public static PropertyDescriptor Row(ConfigurationNode node, string category, string name)
+        {
+            return TypeDescriptor.GetProperties(node).Cast<PropertyDescriptor>().Single(row => row.Category == category && row.Name == name);
+        }
+    }
+}
