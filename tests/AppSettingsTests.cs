@@ -38,6 +38,19 @@ namespace EnterpriseLibraryExtensions.Tests
         }
     
         [Fact]
+        public void TheApplicationSettingsCommandAddsTheNodeOnce()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(""));
+            ConfigurationApplicationNode root = host.Hierarchy.RootNode;
+            Assert.Null(root.Nodes["Application Settings"]);
+
+            HostDriver.Click(host, root, "Application Settings");
+
+            Assert.IsType<KeyValueCollectionNode>(root.Nodes["Application Settings"]);
+            Assert.False(HostDriver.IsEnabled(host, root, "Application Settings"));
+        }
+
+        [Fact]
         public void RemovingAnItemRenumbersTheOthers()
         {
             KeyValueCollectionNode node = Open("<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /><add key=\"c\" value=\"3\" /></appSettings>");

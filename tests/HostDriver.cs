@@ -24,6 +24,11 @@ namespace EnterpriseLibraryExtensions.Tests
             return host.Window.BuildNodeMenu(node).Items.Cast<ToolStripItem>().Select(item => item.Text).ToArray();
         }
 
+        public static bool IsEnabled(EditorHost host, ConfigurationNode node, string text)
+        {
+            return host.Window.BuildNodeMenu(node).Items.Cast<ToolStripItem>().Single(item => item.Text == text).Enabled;
+        }
+
         public static void Click(EditorHost host, ConfigurationNode node, string text)
         {
             host.Window.BuildNodeMenu(node).Items.Cast<ToolStripItem>().Single(item => item.Text == text).PerformClick();
