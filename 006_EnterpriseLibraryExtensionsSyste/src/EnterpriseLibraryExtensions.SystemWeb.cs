@@ -685,7 +685,9 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             HttpHandlersSection section = target as HttpHandlersSection;
             if (section == null) return;
 
-            section.Handlers.Clear();
+            // Mono's Clear leaves this alternate collection's insertion index behind, so the next
+            // Add would throw; the handlers are removed one at a time instead.
+            while (section.Handlers.Count > 0) section.Handlers.RemoveAt(0);
             foreach (RWHttpHandlerAction action in this.Collection)
             {
                 section.Handlers.Add(action.CreateElement());

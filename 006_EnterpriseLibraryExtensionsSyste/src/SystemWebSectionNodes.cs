@@ -320,8 +320,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             /// <returns>A copy of itself</returns>
             public override NamespaceInfo CreateElement()
                 {
-                // Only the name slot is used, so the namespace is its whole identity.
-                return new NamespaceInfo((string)this["name"]);
+                // Only the namespace slot is used, so the namespace is its whole identity.
+                return new NamespaceInfo((string)this["namespace"]);
                 }
             }
         }
@@ -1225,7 +1225,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             public override TagMapInfo CreateElement()
                 {
                 // Rebuilt from the two type-name slots. Both are stored as strings.
-                return new TagMapInfo((string)this["tagTypeName"], (string)this["mappedTagTypeName"]);
+                return new TagMapInfo((string)this["tagType"], (string)this["mappedTagType"]);
                 }
             }
         }

@@ -72,7 +72,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 					(string)this["namespace"],
 					(string)this["assembly"],
 					(string)this["tagName"],
-					(string)this["source"]);
+					(string)this["src"]);
 			}
 		}
 	}
