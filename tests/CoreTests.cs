@@ -4,6 +4,7 @@ using System.ComponentModel.Design;
 using System.Configuration;
 using EnterpriseLibraryExtensions;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,6 +50,22 @@ namespace EnterpriseLibraryExtensions.Tests
             ExtenderStorageService reloaded = new ExtenderStorageService(null);
             reloaded.Load<string>(extender, "Protect", hierarchy, saved, null);
             Assert.Equal("loggingConfiguration", reloaded.GetExtendedPropertyValue<string>(extender, "Protect", general));
+        }
+    
+        [Fact]
+        public void AValueLoadedBeforeItsNodeExistsIsResolvedWhenTheNodeJoinsTheHierarchy()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(""));
+            IExtenderStorageService storage = (IExtenderStorageService)host.Services.GetService(typeof(IExtenderStorageService));
+            Extender extender = new Extender();
+            KeyValueConfigurationCollection values = new KeyValueConfigurationCollection();
+            values.Add("/Later", "appSettings");
+
+            storage.Load<string>(extender, "Protect", host.Hierarchy, values, null);
+            ConfigurationNode later = new ConfigurationNode("Later");
+            host.Hierarchy.RootNode.AddNode(later);
+
+            Assert.Equal("appSettings", storage.GetExtendedPropertyValue<string>(extender, "Protect", later));
         }
     }
 }

@@ -1,0 +1,162 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using EnterpriseLibraryExtensions.EnvironmentalOverrides;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
+using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI;
+using Xunit;
+
+namespace EnterpriseLibraryExtensions.Tests
+{
+    public class EnvironmentalOverridesTests
+    {
+        private class Context : ITypeDescriptorContext
+        {
+            public Context(object instance, PropertyDescriptor property)
+            {
+                Instance = instance;
+                PropertyDescriptor = property;
+            }
+
+            public object Instance { get; private set; }
+            public PropertyDescriptor PropertyDescriptor { get; private set; }
+            public IContainer Container { get { return null; } }
+            public object GetService(Type serviceType) { return null; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+        }
+
+        private static PropertyDescriptor Overrides(EditorHost host, ConfigurationNode node)
+        {
+            host.Window.ActivateNode(node);
+            return TypeDescriptor.GetProperties(node).Cast<PropertyDescriptor>().Single(row => row.Name == "Overrides on Production Environment");
+        }
+
+        private static string[] AppSettings(string file)
+        {
+            return XDocument.Load(file).Root.Element("appSettings").Elements("add").Select(e => (string)e.Attribute("key") + "=" + (string)e.Attribute("value")).ToArray();
+        }
+
+        [Fact]
+        public void AnOverriddenValueGoesToTheEnvironmentsFileAndComesBackOnReopen()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /><add key=\"second\" value=\"2\" /></appSettings>");
+            EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            PropertyDescriptor overrides = Overrides(host, appSettings);
+
+            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(new Context(appSettings, overrides), null, "Override properties"));
+            object environment = overrides.GetValue(appSettings);
+            PropertyDescriptor first = TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first");
+            first.SetValue(environment, "10");
+            Assert.Empty(host.Save());
+
+            Assert.Equal("1", HostDriver.Row(appSettings, "0. first", "Value").GetValue(appSettings));
+            Assert.Equal(new[] { "first=1", "second=2" }, AppSettings(file));
+            Assert.NotNull(XDocument.Load(file).Root.Element("enterpriseLibraryExtensions.EnvironmentalOverrides"));
+            Assert.Equal(new[] { "first=10", "second=2" }, AppSettings(Path.Combine(Path.GetDirectoryName(file), "Production Environment", "app.config")));
+
+            EditorHost reopened = HostDriver.Start(file);
+            ConfigurationNode reopenedSettings = reopened.Hierarchy.RootNode.Nodes["Application Settings"];
+            object reopenedEnvironment = Overrides(reopened, reopenedSettings).GetValue(reopenedSettings);
+            Assert.Equal("10", TypeDescriptor.GetProperties(reopenedEnvironment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").GetValue(reopenedEnvironment));
+        }
+    
+        private static string[] OverridesRows(ConfigurationNode node)
+        {
+            return TypeDescriptor.GetProperties(node).Cast<PropertyDescriptor>().Where(row => row.PropertyType == typeof(EnvironmentalOverride)).Select(row => row.DisplayName).ToArray();
+        }
+
+        [Fact]
+        public void OnlyTheSelectedOrdinaryNodeShowsARowPerEnvironment()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>"));
+            ConfigurationApplicationNode root = host.Hierarchy.RootNode;
+            HostDriver.Click(host, root, "Environmental Overrides");
+            ConfigurationNode environments = root.Nodes["Environmental Overrides"];
+            HostDriver.Click(host, environments, "Environment");
+            ConfigurationNode staging = environments.Nodes["Environment"];
+            staging.Name = "Staging";
+            ConfigurationNode appSettings = root.Nodes["Application Settings"];
+
+            host.Window.ActivateNode(appSettings);
+            Assert.Equal(new[] { "Overrides on Production Environment", "Overrides on Staging" }, OverridesRows(appSettings));
+            Assert.Empty(OverridesRows(root.Nodes["SystemWeb setting"]));
+            host.Window.ActivateNode(root);
+            Assert.Empty(OverridesRows(root));
+            host.Window.ActivateNode(staging);
+            Assert.Empty(OverridesRows(staging));
+        }
+
+        [Fact]
+        public void AnEnvironmentWithoutConfigPathIsReported()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(""));
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            ConfigurationNode environments = host.Hierarchy.RootNode.Nodes["Environmental Overrides"];
+            HostDriver.Click(host, environments, "Environment");
+
+            Assert.Equal(new[] { "ConfigPath" }, host.Validate().Select(error => error.PropertyName));
+            ((EnvironmentNode)environments.Nodes["Environment"]).ConfigPath = "Test";
+            Assert.Empty(host.Validate());
+        }
+
+        [Fact]
+        public void KeysAndNamesAreNotOverridable()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>"));
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            PropertyDescriptor overrides = Overrides(host, appSettings);
+            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(new Context(appSettings, overrides), null, "Override properties"));
+
+            string[] rows = TypeDescriptor.GetProperties(overrides.GetValue(appSettings)).Cast<PropertyDescriptor>().Select(row => row.Name).ToArray();
+
+            Assert.Contains("Value", rows);
+            Assert.DoesNotContain("Key", rows);
+            Assert.DoesNotContain("Name", rows);
+        }
+
+        [Fact]
+        public void AUseParentChoiceStoresAndSavesNothing()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
+            EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            PropertyDescriptor overrides = Overrides(host, appSettings);
+            Context context = new Context(appSettings, overrides);
+            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(context, null, "Override properties"));
+            object environment = overrides.GetValue(appSettings);
+            TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").SetValue(environment, "10");
+
+            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(context, null, "Dont override properties"));
+            Assert.Empty(host.Save());
+
+            Assert.Equal("Dont override properties", overrides.Converter.ConvertTo(overrides.GetValue(appSettings), typeof(string)));
+            Assert.Empty(XDocument.Load(file).Root.Descendants("overridesByPath").Elements());
+            Assert.Equal(new[] { "first=1" }, AppSettings(Path.Combine(Path.GetDirectoryName(file), "Production Environment", "app.config")));
+        }
+
+        [Fact]
+        public void TheOverrideConverterRoundTripsCopiedValuesOfAnyType()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><healthMonitoring><bufferModes><add name=\"Quick\" maxBufferSize=\"10\" maxFlushSize=\"5\" urgentFlushThreshold=\"5\" regularFlushInterval=\"00:01:00\" urgentFlushInterval=\"00:00:30\" /></bufferModes></healthMonitoring></system.web>"));
+            ConfigurationNode bufferModes = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["HealthMonitoring"].Nodes["BufferModes"];
+            EnvironmentalOverride environment = new EnvironmentalOverride(bufferModes, false);
+            TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.Name == "RegularFlushInterval").SetValue(environment, TimeSpan.FromMinutes(5));
+            TypeConverter converter = (TypeConverter)Activator.CreateInstance(typeof(EnvironmentalOverride).Assembly.GetType("EnterpriseLibraryExtensions.EnvironmentalOverrides.EnvironmentalOverrideConverter"));
+
+            EnvironmentalOverride copy = (EnvironmentalOverride)converter.ConvertFrom(converter.ConvertTo(environment, typeof(string)));
+            copy.SetObjectToCopy(bufferModes);
+
+            Assert.False(copy.UseParentProperties);
+            PropertyDescriptorCollection rows = TypeDescriptor.GetProperties(copy);
+            Assert.Equal(TimeSpan.FromMinutes(5), rows.Cast<PropertyDescriptor>().Single(row => row.Name == "RegularFlushInterval").GetValue(copy));
+            Assert.Equal(10, rows.Cast<PropertyDescriptor>().Single(row => row.Name == "MaxBufferSize").GetValue(copy));
+        }
+    }
+}
