@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design.Validation;
 
 namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI
@@ -33,6 +34,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI
         /// </summary>
         public EditorHost()
         {
+            // Mono's CryptoConfig lacks the XML-encryption name of the cipher that its RSA
+            // protected-configuration provider writes, so without it a protected section written
+            // here could not be read back.
+            CryptoConfig.AddAlgorithm(typeof(RijndaelManaged), "http://www.w3.org/2001/04/xmlenc#aes256-cbc");
             Services = new ServiceContainer();
             Window = new HostWindow(this);
             Services.AddService(typeof(IUIService), Window);
