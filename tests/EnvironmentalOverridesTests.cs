@@ -12,26 +12,26 @@ namespace EnterpriseLibraryExtensions.Tests
 {
     public class EnvironmentalOverridesTests
     {
-        private class Context : ITypeDescriptorContext
-        {
-            public Context(object instance, PropertyDescriptor property)
-            {
-                Instance = instance;
-                PropertyDescriptor = property;
-            }
-
-            public object Instance { get; private set; }
-            public PropertyDescriptor PropertyDescriptor { get; private set; }
-            public IContainer Container { get { return null; } }
-            public object GetService(Type serviceType) { return null; }
-            public void OnComponentChanged() { }
-            public bool OnComponentChanging() { return true; }
-        }
-
         private static PropertyDescriptor Overrides(EditorHost host, ConfigurationNode node)
         {
             host.Window.ActivateNode(node);
             return TypeDescriptor.GetProperties(node).Cast<PropertyDescriptor>().Single(row => row.Name == "Overrides on Production Environment");
+        }
+
+        /// <summary>
+        /// Adds the overrides node and gives the Production Environment row of the selected
+        /// application settings.
+        /// </summary>
+        private static PropertyDescriptor AddOverrides(EditorHost host, out ConfigurationNode appSettings)
+        {
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            return Overrides(host, appSettings);
+        }
+
+        private static void Choose(PropertyDescriptor overrides, ConfigurationNode node, string caption)
+        {
+            overrides.SetValue(node, overrides.Converter.ConvertFrom(new HostDriver.Context(node, overrides), null, caption));
         }
 
         private static string[] AppSettings(string file)
@@ -44,11 +44,9 @@ namespace EnterpriseLibraryExtensions.Tests
         {
             string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /><add key=\"second\" value=\"2\" /></appSettings>");
             EditorHost host = HostDriver.Start(file);
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
-            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
-            PropertyDescriptor overrides = Overrides(host, appSettings);
-
-            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(new Context(appSettings, overrides), null, "Override properties"));
+            ConfigurationNode appSettings;
+            PropertyDescriptor overrides = AddOverrides(host, out appSettings);
+            Choose(overrides, appSettings, "Override properties");
             object environment = overrides.GetValue(appSettings);
             PropertyDescriptor first = TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first");
             first.SetValue(environment, "10");
@@ -108,10 +106,9 @@ namespace EnterpriseLibraryExtensions.Tests
         public void KeysAndNamesAreNotOverridable()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>"));
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
-            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
-            PropertyDescriptor overrides = Overrides(host, appSettings);
-            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(new Context(appSettings, overrides), null, "Override properties"));
+            ConfigurationNode appSettings;
+            PropertyDescriptor overrides = AddOverrides(host, out appSettings);
+            Choose(overrides, appSettings, "Override properties");
 
             string[] rows = TypeDescriptor.GetProperties(overrides.GetValue(appSettings)).Cast<PropertyDescriptor>().Select(row => row.Name).ToArray();
 
@@ -125,15 +122,13 @@ namespace EnterpriseLibraryExtensions.Tests
         {
             string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
             EditorHost host = HostDriver.Start(file);
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
-            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
-            PropertyDescriptor overrides = Overrides(host, appSettings);
-            Context context = new Context(appSettings, overrides);
-            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(context, null, "Override properties"));
+            ConfigurationNode appSettings;
+            PropertyDescriptor overrides = AddOverrides(host, out appSettings);
+            Choose(overrides, appSettings, "Override properties");
             object environment = overrides.GetValue(appSettings);
             TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").SetValue(environment, "10");
 
-            overrides.SetValue(appSettings, overrides.Converter.ConvertFrom(context, null, "Dont override properties"));
+            Choose(overrides, appSettings, "Dont override properties");
             Assert.Empty(host.Save());
 
             Assert.Equal("Dont override properties", overrides.Converter.ConvertTo(overrides.GetValue(appSettings), typeof(string)));

@@ -12,6 +12,25 @@ namespace EnterpriseLibraryExtensions.Tests
     /// </summary>
     internal static class HostDriver
     {
+        /// <summary>
+        /// What the grid hands a converter: the selected node and the row.
+        /// </summary>
+        public class Context : ITypeDescriptorContext
+        {
+            public Context(object instance, PropertyDescriptor property)
+            {
+                Instance = instance;
+                PropertyDescriptor = property;
+            }
+
+            public object Instance { get; private set; }
+            public PropertyDescriptor PropertyDescriptor { get; private set; }
+            public IContainer Container { get { return null; } }
+            public object GetService(Type serviceType) { return null; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+        }
+
         public static EditorHost Start(string file)
         {
             EditorHost host = new EditorHost();

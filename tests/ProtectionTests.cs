@@ -19,16 +19,25 @@ namespace EnterpriseLibraryExtensions.Tests
             return TypeDescriptor.GetProperties(node).Cast<PropertyDescriptor>().Single(row => row.Name == "Protect on Configuration Protector");
         }
 
+        /// <summary>
+        /// Adds the protector, marks the application settings and saves.
+        /// </summary>
+        private static EditorHost SaveProtected(string file)
+        {
+            EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Configuration Protector");
+            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            Protect(host, appSettings).SetValue(appSettings, true);
+            Assert.Empty(host.Save());
+            return host;
+        }
+
         [Fact]
         public void AProtectedSectionIsSavedEncryptedAndReadsBack()
         {
             string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
-            EditorHost host = HostDriver.Start(file);
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Configuration Protector");
-            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
 
-            Protect(host, appSettings).SetValue(appSettings, true);
-            Assert.Empty(host.Save());
+            SaveProtected(file);
 
             XElement saved = XDocument.Load(file).Root.Element("appSettings");
             Assert.Equal(ProtectedConfiguration.DefaultProvider, (string)saved.Attribute("configProtectionProvider"));
@@ -67,11 +76,7 @@ namespace EnterpriseLibraryExtensions.Tests
         public void ASectionAlreadyProtectedByTheSameProviderIsNotWrittenAgain()
         {
             string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
-            EditorHost host = HostDriver.Start(file);
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Configuration Protector");
-            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
-            Protect(host, appSettings).SetValue(appSettings, true);
-            Assert.Empty(host.Save());
+            EditorHost host = SaveProtected(file);
             string protectedFile = File.ReadAllText(file);
 
             // Only the hierarchy-saved listeners run: the protector finds its section protected.

@@ -77,22 +77,6 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Contains("BufferModes: Property RegularFlushInterval on 'Quick' should be less than Invinitive", errors);
         }
     
-        private class Context : ITypeDescriptorContext
-        {
-            public Context(object instance, PropertyDescriptor property)
-            {
-                Instance = instance;
-                PropertyDescriptor = property;
-            }
-
-            public object Instance { get; private set; }
-            public PropertyDescriptor PropertyDescriptor { get; private set; }
-            public IContainer Container { get { return null; } }
-            public object GetService(Type serviceType) { return null; }
-            public void OnComponentChanged() { }
-            public bool OnComponentChanging() { return true; }
-        }
-
         [Fact]
         public void TheRegisteredConvertersAndEditorsHandleTheirEdgeCases()
         {
@@ -117,7 +101,7 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Equal(new CultureInfo("fr-FR"), HostDriver.Row(globalization, "(general)", "UICulture").GetValue(globalization));
             Assert.Null(new CultureInfoStringConverter().ConvertTo(null, null, "no-such-culture", typeof(CultureInfo)));
             PropertyDescriptor defaultProvider = HostDriver.Row(membership, "(general)", "DefaultProvider");
-            Assert.Contains("Mine", defaultProvider.Converter.GetStandardValues(new Context(membership, defaultProvider)).Cast<string>());
+            Assert.Contains("Mine", defaultProvider.Converter.GetStandardValues(new HostDriver.Context(membership, defaultProvider)).Cast<string>());
             PropertyDescriptor pageBaseType = HostDriver.Row(pages, "(general)", "PageBaseType");
             Assert.IsType<StringTypeSelectorEditor>(pageBaseType.GetEditor(typeof(UITypeEditor)));
             Assert.Equal(typeof(System.Web.UI.Page), ((BaseTypeAttribute)pageBaseType.Attributes[typeof(BaseTypeAttribute)]).BaseType);

@@ -137,11 +137,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
             get { return nodes.Find(node => node.Name == name); }
         }
 
-        public int Count
-        {
-            get { return nodes.Count; }
-        }
-
         public bool Contains(ConfigurationNode node)
         {
             return nodes.Contains(node);
