@@ -29,6 +29,18 @@ namespace EnterpriseLibraryExtensions.Tests
             return Overrides(host, appSettings);
         }
 
+        /// <summary>
+        /// Overrides the application settings for Production Environment with "first" set to 10.
+        /// </summary>
+        private static PropertyDescriptor OverrideFirst(EditorHost host, out ConfigurationNode appSettings)
+        {
+            PropertyDescriptor overrides = AddOverrides(host, out appSettings);
+            Choose(overrides, appSettings, "Override properties");
+            object environment = overrides.GetValue(appSettings);
+            TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").SetValue(environment, "10");
+            return overrides;
+        }
+
         private static void Choose(PropertyDescriptor overrides, ConfigurationNode node, string caption)
         {
             overrides.SetValue(node, overrides.Converter.ConvertFrom(new HostDriver.Context(node, overrides), null, caption));
@@ -45,11 +57,7 @@ namespace EnterpriseLibraryExtensions.Tests
             string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /><add key=\"second\" value=\"2\" /></appSettings>");
             EditorHost host = HostDriver.Start(file);
             ConfigurationNode appSettings;
-            PropertyDescriptor overrides = AddOverrides(host, out appSettings);
-            Choose(overrides, appSettings, "Override properties");
-            object environment = overrides.GetValue(appSettings);
-            PropertyDescriptor first = TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first");
-            first.SetValue(environment, "10");
+            OverrideFirst(host, out appSettings);
             Assert.Empty(host.Save());
 
             Assert.Equal("1", HostDriver.Row(appSettings, "0. first", "Value").GetValue(appSettings));
@@ -123,10 +131,7 @@ namespace EnterpriseLibraryExtensions.Tests
             string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
             EditorHost host = HostDriver.Start(file);
             ConfigurationNode appSettings;
-            PropertyDescriptor overrides = AddOverrides(host, out appSettings);
-            Choose(overrides, appSettings, "Override properties");
-            object environment = overrides.GetValue(appSettings);
-            TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").SetValue(environment, "10");
+            PropertyDescriptor overrides = OverrideFirst(host, out appSettings);
 
             Choose(overrides, appSettings, "Dont override properties");
             Assert.Empty(host.Save());

@@ -26,8 +26,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
 
     public enum InsertionPoint
     {
-        New,
-        Action
+        New
     }
 
     public abstract class ConfigurationNodeCommand
@@ -296,12 +295,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
 
         protected void AddValidateCommand(Type nodeType)
         {
-            AddUICommand(new ConfigurationUICommand(ServiceProvider, "Validate", "Validate this node.", CommandState.Enabled, NodeMultiplicity.Multiple, new ValidateNodeCommand(ServiceProvider), null, Shortcut.None, InsertionPoint.Action, null), nodeType);
+            AddUICommand(new ConfigurationUICommand(ServiceProvider, "Validate", "Validate this node.", CommandState.Enabled, NodeMultiplicity.Multiple, new ValidateNodeCommand(ServiceProvider), null, Shortcut.None, InsertionPoint.New, null), nodeType);
         }
 
         protected void AddRemoveCommand(Type nodeType)
         {
-            AddUICommand(new ConfigurationUICommand(ServiceProvider, "Remove", "Remove this node.", CommandState.Enabled, NodeMultiplicity.Multiple, new RemoveNodeCommand(ServiceProvider), null, Shortcut.None, InsertionPoint.Action, null), nodeType);
+            AddUICommand(new ConfigurationUICommand(ServiceProvider, "Remove", "Remove this node.", CommandState.Enabled, NodeMultiplicity.Multiple, new RemoveNodeCommand(ServiceProvider), null, Shortcut.None, InsertionPoint.New, null), nodeType);
         }
 
         private void AddChildCommand(string text, string longText, Type childType, Type parentType, NodeMultiplicity multiplicity)
