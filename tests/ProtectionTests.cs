@@ -53,6 +53,20 @@ namespace EnterpriseLibraryExtensions.Tests
         }
     
         [Fact]
+        public void AReopenedFileSavesAgainWithProtectChanged()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
+            SaveProtected(file);
+            EditorHost reopened = HostDriver.Start(file);
+            ConfigurationNode appSettings = reopened.Hierarchy.RootNode.Nodes["Application Settings"];
+
+            Protect(reopened, appSettings).SetValue(appSettings, false);
+            Assert.Empty(reopened.Save());
+
+            Assert.Empty(XDocument.Load(file).Root.Element(ProtectionSettings.SectionName).Descendants("add"));
+        }
+
+        [Fact]
         public void TheSectionNameComesFromTheAttributeOrTheMapAndOtherNodesAreIgnored()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>"));

@@ -44,11 +44,21 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
             ExeConfigurationFileMap map = new ExeConfigurationFileMap();
             map.ExeConfigFilename = ServiceHelper.GetApplicationConfigurationFile(serviceProvider);
             System.Configuration.Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            if (configuration.Sections[info.SectionName] != null)
+            ConfigurationSection existing = configuration.GetSection(info.SectionName);
+            if (existing != null && info.Node != null)
+            {
+                // Mono keeps a removed section's name in the opened file and refuses to add one
+                // under it again, so a section that the file already has takes the new values.
+                foreach (PropertyInformation property in info.Section.ElementInformation.Properties)
+                {
+                    existing.ElementInformation.Properties[property.Name].Value = property.Value;
+                }
+            }
+            else if (existing != null)
             {
                 configuration.Sections.Remove(info.SectionName);
             }
-            if (info.Node != null)
+            else if (info.Node != null)
             {
                 configuration.Sections.Add(info.SectionName, info.Section);
             }
