@@ -81,8 +81,9 @@ namespace EnterpriseLibraryExtensions.NakedNode
 			foreach (CollectionItem item in this.Collection)
 			{
 				// Keys are compared as their KeyString text, so a duplicate is reported once for
-				// each repeat after the first occurrence.
-				if (keys.Contains(item.KeyString))
+				// each repeat after the first occurrence; an item of a type with no key field has
+				// an empty KeyString and no key to repeat.
+				if (item.KeyString.Length > 0 && keys.Contains(item.KeyString))
 				{
 					errors.Add(new ValidationError(this, "Collection", string.Format("Duplicate key ({0}).", item.KeyString)));
 				}
