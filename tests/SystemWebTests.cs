@@ -51,6 +51,17 @@ namespace EnterpriseLibraryExtensions.Tests
         }
     
         [Fact]
+        public void ASectionThatTheTreeNeverOffersIsKeptOnSave()
+        {
+            string file = TestFiles.WriteConfig("<system.web><webServices><protocols><remove name=\"Documentation\" /></protocols></webServices><compilation debug=\"true\" /></system.web>");
+            EditorHost host = HostDriver.Start(file);
+
+            Assert.Empty(host.Save());
+
+            Assert.NotNull(SystemWeb(file).Element("webServices"));
+        }
+
+        [Fact]
         public void ValidationReportsTheRulesOfTheSystemWebNodes()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig(
@@ -77,6 +88,19 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Contains("BufferModes: Property RegularFlushInterval on 'Quick' should be less than Invinitive", errors);
         }
     
+        [Fact]
+        public void ItemsOfATypeWithoutKeyAreNotDuplicatesWhileEqualKeysAre()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(
+                "<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /></appSettings>" +
+                "<system.web><pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions\" />" +
+                "<add tagPrefix=\"asp\" namespace=\"System.Web.UI.WebControls\" assembly=\"System.Web.Extensions\" /></controls></pages></system.web>"));
+            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
+            HostDriver.Row(appSettings, "1. b", "Key").SetValue(appSettings, "a");
+
+            Assert.Equal(new[] { "Application Settings: Duplicate key (key = 'a')." }, host.Validate().Select(error => error.InvalidItem.Name + ": " + error.Message));
+        }
+
         [Fact]
         public void TheRegisteredConvertersAndEditorsHandleTheirEdgeCases()
         {

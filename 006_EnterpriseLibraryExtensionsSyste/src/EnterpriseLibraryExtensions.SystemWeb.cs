@@ -441,10 +441,12 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 
             // Only parameterless properties whose type derives from ConfigurationSection are
             // treated as sections. DefaultSection is left out because it has no typed settings to
-            // copy.
+            // copy, and so is a section that the tree never offers, before it is read (Mono drops
+            // a read WebServicesSection from a Minimal save).
             foreach (PropertyInfo info in sysWeb.GetType().GetProperties())
             {
-                if (typeof(ConfigurationSection).IsAssignableFrom(info.PropertyType) && info.GetIndexParameters().Length == 0 && info.PropertyType != typeof(DefaultSection))
+                if (typeof(ConfigurationSection).IsAssignableFrom(info.PropertyType) && info.GetIndexParameters().Length == 0 && info.PropertyType != typeof(DefaultSection)
+                    && IsOffered(info.PropertyType))
                 {
                     ConfigurationSection section = info.GetValue(sysWeb, new object[0]) as ConfigurationSection;
                     if (section != null)
@@ -470,6 +472,20 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             // Minimal mode writes only the values that differ from the inherited ones, so
             // untouched settings are not written to the file.
             config.Save(ConfigurationSaveMode.Minimal);
+        }
+
+        /// <summary>
+        /// A section gets a node only when the group node has an add command for its node type.
+        /// </summary>
+        private bool IsOffered(Type sectionType)
+        {
+            Type nodeType = ((INakedNodeFactory)_serviceProvider.GetService(typeof(INakedNodeFactory))).NodeTypeForDataType(sectionType);
+            bool offered = false;
+            ((IUICommandService)_serviceProvider.GetService(typeof(IUICommandService))).ForEach(typeof(SystemWebSectionGroupNode), delegate(ConfigurationUICommand command)
+            {
+                offered |= command is AddNakedNodeConfigurationUICommand && ((AddNakedNodeConfigurationUICommand)command).ChildType == nodeType;
+            });
+            return offered;
         }
 
         /// <summary>
