@@ -54,6 +54,25 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         /// <summary>
+        /// Answers the next type picker as a user does: selects the type, when one is given, and
+        /// presses the button.
+        /// </summary>
+        public static void AnswerTypePicker(Type type, string button)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                TypeSelectorUI picker = Application.OpenForms.OfType<TypeSelectorUI>().FirstOrDefault();
+                if (picker == null) return;
+                timer.Dispose();
+                if (type != null) picker.Controls.OfType<ListBox>().Single().SelectedItem = type.AssemblyQualifiedName;
+                picker.Controls.OfType<Panel>().Single().Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
+            };
+            timer.Start();
+        }
+
+        /// <summary>
         /// The grid row of that name in that category, as the grid gets it for the selected node.
         /// </summary>
         public static PropertyDescriptor Row(ConfigurationNode node, string category, string name)

@@ -132,6 +132,32 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
+        public void ABuildProviderIsAddedWithThePickedTypeAndItsEmptyExtensionIsReported()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><compilation debug=\"true\" /></system.web>"));
+            ConfigurationNode buildProviders = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Compilation"].Nodes["BuildProviders"];
+
+            HostDriver.AnswerTypePicker(typeof(BuildProvider), "OK");
+            HostDriver.Click(host, buildProviders, "Add new Item");
+
+            Assert.Equal(typeof(BuildProvider).AssemblyQualifiedName, HostDriver.Row(buildProviders, "0. ", "Type").GetValue(buildProviders));
+            Assert.Equal(new[] { "Property extension on item  cannot be empty." }, host.Validate().Select(error => error.Message));
+        }
+
+        [Fact]
+        public void CancellingTheTypePickerKeepsATypeNameTheEditorCannotLoad()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><pages pageBaseType=\"MyApp.BasePage, MyApp\" /></system.web>"));
+            ConfigurationNode pages = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Pages"];
+            PropertyDescriptor pageBaseType = HostDriver.Row(pages, "(general)", "PageBaseType");
+
+            HostDriver.AnswerTypePicker(null, "Cancel");
+            object edited = ((UITypeEditor)pageBaseType.GetEditor(typeof(UITypeEditor))).EditValue(new HostDriver.Context(pages, pageBaseType), null, pageBaseType.GetValue(pages));
+
+            Assert.Equal("MyApp.BasePage, MyApp", edited);
+        }
+
+        [Fact]
         public void TheFactoryMapsDataTypesToNodeTypes()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><authentication mode=\"Forms\"><forms loginUrl=\"login.aspx\" /></authentication></system.web>"));

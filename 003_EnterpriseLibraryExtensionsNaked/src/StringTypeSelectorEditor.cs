@@ -22,6 +22,8 @@ namespace EnterpriseLibraryExtensions.NakedNode
             // An unresolvable string gives a null start value, and the picker then starts empty.
             Type startValue = value == null ? null : Type.GetType(startValueString);
             Type retType = (Type)base.EditValue(context, provider, startValue);
+            // A cancelled picker answers its start value, so the text is left as it was.
+            if (retType == startValue) return value;
             if (retType == null) return null;
             return retType.AssemblyQualifiedName;
         }

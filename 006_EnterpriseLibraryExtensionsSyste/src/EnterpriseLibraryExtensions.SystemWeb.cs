@@ -351,8 +351,11 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                 if (ui.ShowDialog() == DialogResult.OK)
                 {
                     // A provider made from the dialog starts with an empty extension. Only the
-                    // type is filled in, as an assembly-qualified name.
-                    RWBuildProvider rwBuildProvider = new RWBuildProvider(new BuildProvider("", ui.SelectedType.AssemblyQualifiedName));
+                    // type is filled in, as an assembly-qualified name; the item holds them, as
+                    // the element refuses an empty extension.
+                    RWBuildProvider rwBuildProvider = new RWBuildProvider();
+                    rwBuildProvider["extension"] = "";
+                    rwBuildProvider["type"] = ui.SelectedType.AssemblyQualifiedName;
                     this.AddCollectionItem(rwBuildProvider);
                 }
             }
