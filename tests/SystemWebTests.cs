@@ -158,6 +158,19 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
+        public void AProviderCarriesItsStoredParametersIntoTheElement()
+        {
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(
+                "<system.web><membership defaultProvider=\"Mine\"><providers><add name=\"Mine\" type=\"System.Web.Security.SqlMembershipProvider, System.Web, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a\" /></providers></membership></system.web>"));
+            INakedCollectionNode providers = (INakedCollectionNode)host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Membership"].Nodes["Providers"];
+            RWProviderSettings provider = (RWProviderSettings)providers.Collection[0];
+
+            provider["connectionStringName"] = "Database";
+
+            Assert.Equal("Database", provider.CreateElement().Parameters["connectionStringName"]);
+        }
+
+        [Fact]
         public void TheFactoryMapsDataTypesToNodeTypes()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><authentication mode=\"Forms\"><forms loginUrl=\"login.aspx\" /></authentication></system.web>"));

@@ -1080,9 +1080,13 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <returns>A copy of itself</returns>
         public override ProviderSettings CreateElement()
             {
-            // Only name and type are carried into the new element. Values kept in the unmapped
-            // attribute store are not passed to it.
+            // Name and type are carried into the new element, and the values kept in the
+            // unmapped attribute store become its parameters.
             ProviderSettings target = new ProviderSettings((string)this["name"], (string)this["type"]);
+            foreach (KeyValuePair<string, object> attribute in _attributes)
+                {
+                target.Parameters[attribute.Key] = (string)attribute.Value;
+                }
             return target;
             }
 
