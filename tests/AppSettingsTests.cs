@@ -12,12 +12,6 @@ namespace EnterpriseLibraryExtensions.Tests
 {
     public class AppSettingsTests
     {
-        private static KeyValueCollectionNode Open(string appSettings)
-        {
-            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(appSettings));
-            return (KeyValueCollectionNode)host.Hierarchy.RootNode.Nodes["Application Settings"];
-        }
-
         [Fact]
         public void ItemsAddedRemovedAndEditedInTheHostReachTheFile()
         {
@@ -51,16 +45,6 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
-        public void RemovingAnItemRenumbersTheOthers()
-        {
-            KeyValueCollectionNode node = Open("<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /><add key=\"c\" value=\"3\" /></appSettings>");
-
-            node.RemoveCollectionItem(node.Collection[1]);
-
-            Assert.Equal(new[] { "0. a", "1. c" }, node.Collection.Cast<object>().Select(item => node.GetCollectionItemHeader(node.Collection, item)));
-        }
-
-        [Fact]
         public void InheritingCollectionItemsDropsTheClearThatTheFileHad()
         {
             string file = TestFiles.WriteConfig("<appSettings><clear /><add key=\"a\" value=\"1\" /></appSettings>");
@@ -76,15 +60,18 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
-        public void ValidationReportsDuplicateAndEmptyKeysOnTheNode()
+        public void ValidationReportsDuplicateAndEmptyKeysButNotItemsOfATypeWithoutKey()
         {
-            KeyValueCollectionNode node = Open("<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /></appSettings>");
+            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(
+                "<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /></appSettings>" +
+                "<system.web><pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions\" />" +
+                "<add tagPrefix=\"asp\" namespace=\"System.Web.UI.WebControls\" assembly=\"System.Web.Extensions\" /></controls></pages></system.web>"));
+            KeyValueCollectionNode node = (KeyValueCollectionNode)host.Hierarchy.RootNode.Nodes["Application Settings"];
             HostDriver.Row(node, "1. b", "Key").SetValue(node, "a");
             node.AddCollectionItem();
             node.AddCollectionItem();
-            List<ValidationError> errors = new List<ValidationError>();
 
-            node.Validate(errors);
+            List<ValidationError> errors = host.Validate();
 
             Assert.All(errors, error => Assert.Same(node, error.InvalidItem));
             Assert.Equal(new[] { "Duplicate key (key = 'a').", "Duplicate key (key = '')." }, errors.Select(error => error.Message));

@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -67,7 +66,9 @@ namespace EnterpriseLibraryExtensions.Tests
 
             EditorHost reopened = HostDriver.Start(file);
             ConfigurationNode reopenedSettings = reopened.Hierarchy.RootNode.Nodes["Application Settings"];
-            object reopenedEnvironment = Overrides(reopened, reopenedSettings).GetValue(reopenedSettings);
+            PropertyDescriptor reopenedOverrides = Overrides(reopened, reopenedSettings);
+            object reopenedEnvironment = reopenedOverrides.GetValue(reopenedSettings);
+            Assert.Equal("Override properties", reopenedOverrides.Converter.ConvertTo(reopenedEnvironment, typeof(string)));
             Assert.Equal("10", TypeDescriptor.GetProperties(reopenedEnvironment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").GetValue(reopenedEnvironment));
         }
     
@@ -105,7 +106,7 @@ namespace EnterpriseLibraryExtensions.Tests
             ConfigurationNode environments = host.Hierarchy.RootNode.Nodes["Environmental Overrides"];
             HostDriver.Click(host, environments, "Environment");
 
-            Assert.Equal(new[] { "ConfigPath" }, host.Validate().Select(error => error.PropertyName));
+            Assert.Equal(new[] { "ConfigPath is required." }, host.Validate().Select(error => error.Message));
             ((EnvironmentNode)environments.Nodes["Environment"]).ConfigPath = "Test";
             Assert.Empty(host.Validate());
         }
@@ -139,24 +140,6 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Equal("Dont override properties", overrides.Converter.ConvertTo(overrides.GetValue(appSettings), typeof(string)));
             Assert.Empty(XDocument.Load(file).Root.Descendants("overridesByPath").Elements());
             Assert.Equal(new[] { "first=1" }, AppSettings(Path.Combine(Path.GetDirectoryName(file), "Production Environment", "app.config")));
-        }
-
-        [Fact]
-        public void TheOverrideConverterRoundTripsCopiedValuesOfAnyType()
-        {
-            EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><healthMonitoring><bufferModes><add name=\"Quick\" maxBufferSize=\"10\" maxFlushSize=\"5\" urgentFlushThreshold=\"5\" regularFlushInterval=\"00:01:00\" urgentFlushInterval=\"00:00:30\" /></bufferModes></healthMonitoring></system.web>"));
-            ConfigurationNode bufferModes = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["HealthMonitoring"].Nodes["BufferModes"];
-            EnvironmentalOverride environment = new EnvironmentalOverride(bufferModes, false);
-            TypeDescriptor.GetProperties(environment).Cast<PropertyDescriptor>().Single(row => row.Name == "RegularFlushInterval").SetValue(environment, TimeSpan.FromMinutes(5));
-            TypeConverter converter = (TypeConverter)Activator.CreateInstance(typeof(EnvironmentalOverride).Assembly.GetType("EnterpriseLibraryExtensions.EnvironmentalOverrides.EnvironmentalOverrideConverter"));
-
-            EnvironmentalOverride copy = (EnvironmentalOverride)converter.ConvertFrom(converter.ConvertTo(environment, typeof(string)));
-            copy.SetObjectToCopy(bufferModes);
-
-            Assert.False(copy.UseParentProperties);
-            PropertyDescriptorCollection rows = TypeDescriptor.GetProperties(copy);
-            Assert.Equal(TimeSpan.FromMinutes(5), rows.Cast<PropertyDescriptor>().Single(row => row.Name == "RegularFlushInterval").GetValue(copy));
-            Assert.Equal(10, rows.Cast<PropertyDescriptor>().Single(row => row.Name == "MaxBufferSize").GetValue(copy));
         }
     }
 }

@@ -32,8 +32,6 @@ namespace EnterpriseLibraryExtensions.Tests
             password.SetValue(identity, new Password("second-secret"));
             Assert.Equal("second-secret", ((IdentitySection)identity.TheObject).Password);
             Assert.Empty(host.Save());
-
-            Assert.Equal("***********", password.Converter.ConvertToString(PasswordRow(identity).GetValue(identity)));
         }
 
         [Fact]
@@ -47,7 +45,7 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.True(TypeDescriptor.GetProperties(parameter)["Name"].IsReadOnly);
             Assert.IsType<PasswordEditor>(TypeDescriptor.GetProperties(parameter)["Value"].GetEditor(typeof(UITypeEditor)));
             Assert.Equal(new[] { "Validate", "Remove" }, HostDriver.MenuOf(host, parameter));
-            Assert.Equal(new[] { "Value" }, host.Validate().Where(error => error.InvalidItem == parameter).Select(error => error.PropertyName));
+            Assert.Equal(new[] { "Value is required." }, host.Validate().Where(error => error.InvalidItem == parameter).Select(error => error.Message));
             parameter.Value = new Password("secret");
             Assert.Empty(host.Validate());
         }

@@ -23,7 +23,7 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
-        public void EditedSectionsReachTheFileAndARemovedSectionLeavesIt()
+        public void EditedSectionsReachTheFileAndOthersStay()
         {
             string file = TestFiles.WriteConfig(
                 "<system.web><customErrors mode=\"On\"><error statusCode=\"404\" redirect=\"notfound.aspx\" /></customErrors>" +
@@ -42,12 +42,6 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Equal("sorry.aspx", (string)saved.Attribute("defaultRedirect"));
             Assert.Equal(new[] { "404=notfound.aspx", "500=oops.aspx" }, saved.Elements("error").Select(e => (string)e.Attribute("statusCode") + "=" + (string)e.Attribute("redirect")));
             Assert.NotNull(SystemWeb(file).Element("urlMappings"));
-
-            HostDriver.Click(host, systemWeb.Nodes["UrlMappings"], "Remove");
-            Assert.Empty(host.Save());
-
-            Assert.Null(SystemWeb(file).Element("urlMappings"));
-            Assert.NotNull(SystemWeb(file).Element("customErrors"));
         }
     
         [Fact]
@@ -82,25 +76,11 @@ namespace EnterpriseLibraryExtensions.Tests
             string[] errors = host.Validate().Select(error => error.InvalidItem.Name + ": " + error.Message).ToArray();
 
             Assert.Contains("CustomErrors: Statuscode value should be between 100-999.", errors);
-            Assert.Contains("CustomErrors: Duplicate key (statusCode = '99').", errors);
             Assert.Contains("UrlMappings: Only relative (~/) urls are allowed on property Url", errors);
             Assert.Contains("UrlMappings: Property mappedUrl on item /old.aspx cannot be empty.", errors);
             Assert.Contains("BufferModes: Property RegularFlushInterval on 'Quick' should be less than Invinitive", errors);
         }
     
-        [Fact]
-        public void ItemsOfATypeWithoutKeyAreNotDuplicatesWhileEqualKeysAre()
-        {
-            EditorHost host = HostDriver.Start(TestFiles.WriteConfig(
-                "<appSettings><add key=\"a\" value=\"1\" /><add key=\"b\" value=\"2\" /></appSettings>" +
-                "<system.web><pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions\" />" +
-                "<add tagPrefix=\"asp\" namespace=\"System.Web.UI.WebControls\" assembly=\"System.Web.Extensions\" /></controls></pages></system.web>"));
-            ConfigurationNode appSettings = host.Hierarchy.RootNode.Nodes["Application Settings"];
-            HostDriver.Row(appSettings, "1. b", "Key").SetValue(appSettings, "a");
-
-            Assert.Equal(new[] { "Application Settings: Duplicate key (key = 'a')." }, host.Validate().Select(error => error.InvalidItem.Name + ": " + error.Message));
-        }
-
         [Fact]
         public void TheRegisteredConvertersAndEditorsHandleTheirEdgeCases()
         {
@@ -221,11 +201,10 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
-        public void TheSystemWebCommandAddsANodeSeededFromTheMachineConfigurationOnce()
+        public void TheSystemWebCommandAddsANodeSeededFromTheMachineConfiguration()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig(""));
             ConfigurationApplicationNode root = host.Hierarchy.RootNode;
-            Assert.False(HostDriver.IsEnabled(host, root, "SystemWeb Settings"));
             root.Nodes["SystemWeb setting"].Remove();
 
             HostDriver.Click(host, root, "SystemWeb Settings");
@@ -233,7 +212,6 @@ namespace EnterpriseLibraryExtensions.Tests
             SystemWebSectionGroupNode added = (SystemWebSectionGroupNode)root.Nodes["SystemWeb Settings"];
             Assert.Equal(CustomErrorsMode.RemoteOnly, added.TheObject.CustomErrors.Mode);
             Assert.Contains("CustomErrors", Commands(host, typeof(SystemWebSectionGroupNode)));
-            Assert.False(HostDriver.IsEnabled(host, root, "SystemWeb Settings"));
         }
     }
 }

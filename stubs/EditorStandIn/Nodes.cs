@@ -105,11 +105,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
                 Disposed(this, EventArgs.Empty);
             }
         }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 
     /// <summary>

@@ -17,12 +17,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.Validation
         public ValidationError(ConfigurationNode invalidItem, string propertyName, string message)
         {
             InvalidItem = invalidItem;
-            PropertyName = propertyName;
             Message = message;
         }
 
         public ConfigurationNode InvalidItem { get; private set; }
-        public string PropertyName { get; private set; }
         public string Message { get; private set; }
 
         public override string ToString()

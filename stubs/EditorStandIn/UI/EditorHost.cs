@@ -76,7 +76,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI
         /// <summary>
         /// Opens the file as a new hierarchy: every manager reads its part of it into the tree.
         /// </summary>
-        public IConfigurationUIHierarchy Open(string configurationFile)
+        public void Open(string configurationFile)
         {
             ConfigurationApplicationNode rootNode = new ConfigurationApplicationNode("Application");
             rootNode.ConfigurationFile = Path.GetFullPath(configurationFile);
@@ -84,7 +84,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design.UI
             hierarchies.AddHierarchy(hierarchy);
             hierarchy.Open();
             Window.ShowHierarchy(hierarchy);
-            return hierarchy;
         }
 
         /// <summary>
