@@ -78,6 +78,23 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
+        public void ARemovedOverridesNodeLeavesTheFileWithItsDeclaration()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
+            EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            Assert.Empty(host.Save());
+
+            EditorHost reopened = HostDriver.Start(file);
+            HostDriver.Click(reopened, reopened.Hierarchy.RootNode.Nodes["Environmental Overrides"], "Remove");
+            Assert.Empty(reopened.Save());
+
+            Assert.DoesNotContain("EnvironmentalOverrides", File.ReadAllText(file));
+            Assert.Equal(new[] { "first=1" }, AppSettings(file));
+            Assert.Null(HostDriver.Start(file).Hierarchy.RootNode.Nodes["Environmental Overrides"]);
+        }
+
+        [Fact]
         public void OnlyTheSelectedOrdinaryNodeShowsARowPerEnvironment()
         {
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>"));

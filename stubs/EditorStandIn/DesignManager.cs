@@ -2,6 +2,8 @@
 // managers through which the parts register, open and save their sections.
 using System;
 using System.Configuration;
+using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
@@ -56,7 +58,14 @@ namespace Microsoft.Practices.EnterpriseLibrary.Configuration.Design
             }
             else if (existing != null)
             {
+                // Mono writes a removed section's file only when forced to, and keeps its
+                // declaration, which it would open again as an empty section: that goes too.
                 configuration.Sections.Remove(info.SectionName);
+                configuration.Save(ConfigurationSaveMode.Modified, true);
+                XDocument document = XDocument.Load(map.ExeConfigFilename, LoadOptions.PreserveWhitespace);
+                document.Root.Elements("configSections").Elements("section").Where(declaration => (string)declaration.Attribute("name") == info.SectionName).Remove();
+                document.Save(map.ExeConfigFilename);
+                return;
             }
             else if (info.Node != null)
             {
