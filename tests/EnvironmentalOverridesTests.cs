@@ -72,6 +72,54 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Equal("10", TypeDescriptor.GetProperties(reopenedEnvironment).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").GetValue(reopenedEnvironment));
         }
     
+        [Fact]
+        public void AResetRowDropsItsOverrideAndLeavesTheNode()
+        {
+            string file = TestFiles.WriteConfig("<appSettings><add key=\"first\" value=\"1\" /></appSettings>");
+            EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Configuration Protector");
+            ConfigurationNode appSettings;
+            PropertyDescriptor overrides = OverrideFirst(host, out appSettings);
+            PropertyDescriptor protect = HostDriver.Row(appSettings, "Protection", "Protect on Configuration Protector");
+            protect.SetValue(appSettings, true);
+            object environment = overrides.GetValue(appSettings);
+
+            foreach (PropertyDescriptor row in TypeDescriptor.GetProperties(environment))
+            {
+                row.ResetValue(environment);
+            }
+            Assert.Empty(host.Save());
+
+            Assert.Equal(true, protect.GetValue(appSettings));
+            // Rebuilt rows read what the override stores.
+            object rebuilt = overrides.GetValue(appSettings);
+            Assert.Equal("1", TypeDescriptor.GetProperties(rebuilt).Cast<PropertyDescriptor>().Single(row => row.DisplayName == "0. first").GetValue(rebuilt));
+        }
+
+        [Fact]
+        public void AnOverriddenIdentityReopens()
+        {
+            string identity = "<identity impersonate=\"true\" userName=\"bob\" password=\"secret\" />";
+            string file = TestFiles.WriteConfig("<system.web>" + identity + "</system.web>");
+            EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            ConfigurationNode node = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Identity"];
+            PropertyDescriptor overrides = Overrides(host, node);
+            Choose(overrides, node, "Override properties");
+            object environment = overrides.GetValue(node);
+            TypeDescriptor.GetProperties(environment)["UserName"].SetValue(environment, "prod");
+            Assert.Empty(host.Save());
+            // Mono leaves the identity section out of the saved file (README); it is put back as the user has it.
+            XDocument saved = XDocument.Load(file);
+            saved.Root.Element("system.web").Add(XElement.Parse(identity));
+            saved.Save(file);
+
+            EditorHost reopened = HostDriver.Start(file);
+            ConfigurationNode reopenedNode = reopened.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Identity"];
+            object reopenedEnvironment = Overrides(reopened, reopenedNode).GetValue(reopenedNode);
+            Assert.Equal("prod", TypeDescriptor.GetProperties(reopenedEnvironment)["UserName"].GetValue(reopenedEnvironment));
+        }
+
         private static string[] OverridesRows(ConfigurationNode node)
         {
             return TypeDescriptor.GetProperties(node).Cast<PropertyDescriptor>().Where(row => row.PropertyType == typeof(EnvironmentalOverride)).Select(row => row.DisplayName).ToArray();

@@ -175,7 +175,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
             public override void ResetValue(object component)
             {
                 newValue = NoValuePlaceholder;
-                _parentDescriptor.ResetValue(component);
+                _override._copiedProperties.Remove(Key);
             }
 
             public override void SetValue(object component, object value)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
@@ -45,6 +46,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 				{
 					foreach (PropertyInfo p in _ps)
 					{
+						if (!(p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)) continue;
 						object o = info.GetValue(p.Name, p.PropertyType);
 						if (o != null)
 						{
@@ -97,6 +99,27 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 				return _nextSelector;
 			}
 		}
+
+		/// <summary>
+		/// Binds only the types that ConvertTo writes for an override: the override and its table, and
+		/// the values of the properties it copies (simple values and enums, versions, types, string
+		/// lists, cultures, encodings, and the add-ins' own values that the reflection surrogate
+		/// fills). Any other type in the text is refused.
+		/// </summary>
+		private class OverrideTypesBinder : SerializationBinder
+		{
+			private static readonly Type[] _valueTypes = { typeof(EnvironmentalOverride), typeof(Hashtable), typeof(ArrayList), typeof(StringCollection), typeof(Version), Type.GetType("System.UnitySerializationHolder") };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, true);
+				bool textOrGlobalization = typeof(System.Text.Encoding).IsAssignableFrom(type) || (type.Assembly == typeof(object).Assembly && (type.Namespace == "System.Text" || type.Namespace == "System.Globalization"));
+				bool addInValue = !type.IsSerializable && type.Namespace != null && type.Namespace.StartsWith("EnterpriseLibraryExtensions.");
+				if (type.IsPrimitive || type.IsEnum || Array.IndexOf(_valueTypes, type) >= 0 || textOrGlobalization || addInValue)
+					return type;
+				throw new SerializationException(string.Format("The type {0} is not allowed in an environmental override.", typeName));
+			}
+		}
 		#endregion
 
 		#region Methods
@@ -110,6 +133,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
         {
             BinaryFormatter fmt = new BinaryFormatter();
             fmt.SurrogateSelector = new ReflectionSurogateSelector();
+            fmt.Binder = new OverrideTypesBinder();
             using (MemoryStream ms = new MemoryStream(Convert.FromBase64String((string)value)))
             {
                 return fmt.Deserialize(ms);
