@@ -40,8 +40,16 @@ namespace EnterpriseLibraryExtensions.Tests
 
             HostDriver.Click(host, root, "Application Settings");
 
-            Assert.IsType<KeyValueCollectionNode>(root.Nodes["Application Settings"]);
+            ConfigurationNode first = root.Nodes["Application Settings"];
+            Assert.IsType<KeyValueCollectionNode>(first);
             Assert.False(HostDriver.IsEnabled(host, root, "Application Settings"));
+
+            HostDriver.Click(host, first, "Add new Item");
+            HostDriver.Click(host, first, "Remove");
+            HostDriver.Click(host, root, "Application Settings");
+            ConfigurationNode second = root.Nodes["Application Settings"];
+            Assert.NotSame(first, second);
+            Assert.Empty(((KeyValueCollectionNode)second).Collection.Cast<object>());
         }
 
         [Fact]

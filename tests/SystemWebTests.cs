@@ -99,7 +99,7 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Contains(TimeSpan.MaxValue, timeSpan.GetStandardValues().Cast<TimeSpan>());
             Assert.Equal("Infinitive", timeSpan.ConvertTo(TimeSpan.MaxValue, typeof(string)));
             Assert.Equal(TimeSpan.MaxValue, timeSpan.ConvertFrom("Infinitive"));
-            Assert.Equal(TimeSpan.Zero, timeSpan.ConvertFrom("not a time"));
+            Assert.Throws<FormatException>(() => timeSpan.ConvertFrom("not a time"));
             Assert.Contains(Encoding.UTF8, encoding.GetStandardValues().Cast<Encoding>());
             Assert.Equal(Encoding.Default, encoding.ConvertFrom(""));
             Assert.Equal(new CultureInfo("fr-FR"), HostDriver.Row(globalization, "(general)", "UICulture").GetValue(globalization));

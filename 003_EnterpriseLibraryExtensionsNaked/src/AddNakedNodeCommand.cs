@@ -19,6 +19,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
 			try
 			{
 				base.UIService.BeginUpdate();
+				this._childNode = null;
 				// Creating with the initial value is attempted first; any failure there falls
 				// through to the parameterless constructor.
 				if (_initialValue != null)
@@ -29,8 +30,6 @@ namespace EnterpriseLibraryExtensions.NakedNode
 					}
 					catch { }
 				}
-				// A previously created node is reused if the command runs again, since the field
-				// is not reset.
 				if (this._childNode == null) this._childNode = Activator.CreateInstance(_childType) as ConfigurationNode;
 				node.AddNode(this._childNode);
 				base.UIService.SetUIDirty(node.Hierarchy);

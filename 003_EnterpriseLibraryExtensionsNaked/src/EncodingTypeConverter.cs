@@ -44,7 +44,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
 
 			public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-				return destinationType == typeof(Encoding);
+				return destinationType == typeof(string) || destinationType == typeof(Encoding);
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)

@@ -33,12 +33,11 @@ namespace EnterpriseLibraryExtensions.NakedNode
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            return destinationType == typeof(TimeSpan);
+            return destinationType == typeof(string) || destinationType == typeof(TimeSpan);
         }
 
         /// <summary>
-        /// Text that cannot be parsed quietly becomes TimeSpan.Zero. A null value also gives Zero,
-        /// because TryParse fails on null.
+        /// Text that cannot be parsed, null included, is refused with a FormatException.
         /// </summary>
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
@@ -46,7 +45,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
             if (retString == "Infinitive") return TimeSpan.MaxValue;
 
             TimeSpan ret = TimeSpan.Zero;
-            TimeSpan.TryParse(retString, out ret);
+            if (!TimeSpan.TryParse(retString, out ret)) throw new FormatException(string.Format("'{0}' is not a valid time span.", retString));
             return ret;
         }
 
