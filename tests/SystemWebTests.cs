@@ -117,11 +117,20 @@ namespace EnterpriseLibraryExtensions.Tests
             EditorHost host = HostDriver.Start(TestFiles.WriteConfig("<system.web><compilation debug=\"true\" /></system.web>"));
             ConfigurationNode buildProviders = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Compilation"].Nodes["BuildProviders"];
 
-            HostDriver.AnswerTypePicker(typeof(BuildProvider), "OK");
+            HostDriver.AnswerTypePicker(typeof(TextBuildProvider), "OK");
             HostDriver.Click(host, buildProviders, "Add new Item");
 
-            Assert.Equal(typeof(BuildProvider).AssemblyQualifiedName, HostDriver.Row(buildProviders, "0. ", "Type").GetValue(buildProviders));
+            PropertyDescriptor type = HostDriver.Row(buildProviders, "0. ", "Type");
+            Assert.Equal(typeof(TextBuildProvider).AssemblyQualifiedName, type.GetValue(buildProviders));
+            Assert.Equal(typeof(System.Web.Compilation.BuildProvider), ((BaseTypeAttribute)type.Attributes[typeof(BaseTypeAttribute)]).BaseType);
             Assert.Equal(new[] { "Property extension on item  cannot be empty." }, host.Validate().Select(error => error.Message));
+        }
+
+        /// <summary>
+        /// A build provider of the application's own, for the picker to offer.
+        /// </summary>
+        public class TextBuildProvider : System.Web.Compilation.BuildProvider
+        {
         }
 
         [Fact]

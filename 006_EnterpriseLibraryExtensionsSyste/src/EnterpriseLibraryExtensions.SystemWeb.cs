@@ -346,7 +346,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 
         public override void AddCollectionItem()
         {
-            using (TypeSelectorUI ui = new TypeSelectorUI(typeof(BuildProvider), typeof(BuildProvider)))
+            using (TypeSelectorUI ui = new TypeSelectorUI(typeof(System.Web.Compilation.BuildProvider), typeof(System.Web.Compilation.BuildProvider)))
             {
                 if (ui.ShowDialog() == DialogResult.OK)
                 {
@@ -365,10 +365,10 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         {
             base.InitializeProperties(propertyAttributeService);
             // Type is read-only in the grid, but it is still given the type-selector editor,
-            // limited to BuildProvider subclasses.
+            // limited to subclasses of the compilation BuildProvider.
             propertyAttributeService.AddAttributeForProperty(typeof(BuildProvider), "Type", new ReadOnlyAttribute(true));
             propertyAttributeService.AddAttributeForProperty(typeof(BuildProvider), "Type", new EditorAttribute(typeof(StringTypeSelectorEditor), typeof(UITypeEditor)));
-            propertyAttributeService.AddAttributeForProperty(typeof(BuildProvider), "Type", new BaseTypeAttribute(typeof(BuildProvider)));
+            propertyAttributeService.AddAttributeForProperty(typeof(BuildProvider), "Type", new BaseTypeAttribute(typeof(System.Web.Compilation.BuildProvider)));
         }
 
         public class RWBuildProvider : CollectionItem<BuildProvider>

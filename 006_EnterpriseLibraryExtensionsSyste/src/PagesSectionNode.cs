@@ -10,8 +10,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 	/// Editor node for the pages section; the parameterless constructor wraps a new, default
 	/// PagesSection.
 	/// </summary>
-	[Image(typeof(PagesSection))]
-	[SelectedImage(typeof(PagesSection))]
+	[Image(typeof(PagesSectionNode))]
+	[SelectedImage(typeof(PagesSectionNode))]
 	public class PagesSectionNode : NakedConfigurationNode<PagesSection>
 	{
 		public PagesSectionNode()

@@ -61,8 +61,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
     /// <summary>
     /// System Wide Node for System.Web.Configuration.MachineKeySection
     /// </summary>
-    [SelectedImage(typeof(MachineKeySection))]
-    [Image(typeof(MachineKeySection))]
+    [SelectedImage(typeof(MachineKeySectionNode))]
+    [Image(typeof(MachineKeySectionNode))]
     public class MachineKeySectionNode : NakedConfigurationNode<MachineKeySection>
         {
         /// <summary>
