@@ -27,8 +27,8 @@ namespace EnterpriseLibraryExtensions
         /// </summary>
         private Dictionary<IConfigurationUIHierarchy, List<UnresolvedLoadedProperty>> _unresolvedPropertiesByHierarchy = new Dictionary<IConfigurationUIHierarchy, List<UnresolvedLoadedProperty>>();
         /// <summary>
-        /// One NodeAdded handler per hierarchy, kept so it can be detached once that hierarchy has
-        /// no pending entries left.
+        /// The NodeAdded handlers of each hierarchy, combined in one delegate, kept so they can be
+        /// detached once that hierarchy has no pending entries left.
         /// </summary>
         private Dictionary<IConfigurationUIHierarchy, EventHandler<ConfigurationNodeChangedEventArgs>> _unresolveHandlersByHierarchy = new Dictionary<IConfigurationUIHierarchy, EventHandler<ConfigurationNodeChangedEventArgs>>();
 
@@ -212,13 +212,14 @@ namespace EnterpriseLibraryExtensions
             // limits it to nodes of this hierarchy.
             if (_unresolvedPropertiesByHierarchy.ContainsKey(hierarchy) && _unresolvedPropertiesByHierarchy[hierarchy].Count > 0)
             {
-                // Replaces the stored handler for this hierarchy, so one attached by an earlier
-                // Load stays subscribed but can no longer be detached from here.
-                _unresolveHandlersByHierarchy[hierarchy] = (sender, e) =>
+                // Joins the handlers that earlier Loads attached for this hierarchy, so all of them
+                // are detached together.
+                EventHandler<ConfigurationNodeChangedEventArgs> handler = (sender, e) =>
                     {
                         if (e.Node.Hierarchy == hierarchy) { TryUnresolveExtendedPropertyOnNodeAdded(extender, e.Node, propertyName, hierarchy, converter); }
                     };
-                _events.NodeAdded += _unresolveHandlersByHierarchy[hierarchy];
+                _unresolveHandlersByHierarchy[hierarchy] = _unresolveHandlersByHierarchy.ContainsKey(hierarchy) ? _unresolveHandlersByHierarchy[hierarchy] + handler : handler;
+                _events.NodeAdded += handler;
             }
         }
 
@@ -252,7 +253,11 @@ namespace EnterpriseLibraryExtensions
 
                 if(_unresolvedPropertiesByHierarchy[hierarchy].Count == 0)
                 {
-                    _events.NodeAdded -= _unresolveHandlersByHierarchy[hierarchy];
+                    foreach (EventHandler<ConfigurationNodeChangedEventArgs> handler in _unresolveHandlersByHierarchy[hierarchy].GetInvocationList())
+                    {
+                        _events.NodeAdded -= handler;
+                    }
+                    _unresolveHandlersByHierarchy.Remove(hierarchy);
                 }
             }
         }
