@@ -23,7 +23,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 
         public EnvironmentNode()
         {
-            Rename(Resources.EnvrionmentNode);
+            Rename(Resources.EnvironmentNode);
         }
 
         public EnvironmentNode(string name, string path)

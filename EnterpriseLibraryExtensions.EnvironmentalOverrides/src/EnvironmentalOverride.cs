@@ -318,7 +318,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
             _copiedProperties[propertyName] = value;
         }
 
-        public void SetOverridenValueWithBackup()
+        public void SetOverriddenValueWithBackup()
         {
             foreach (PropertyDescriptorWrapper property in GetProperties())
             {
@@ -366,7 +366,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            // The descriptors are rebuilt on every call. SetOverridenValueWithBackup and
+            // The descriptors are rebuilt on every call. SetOverriddenValueWithBackup and
             // SetBackupBack call this, so each one works on its own freshly built set of wrappers.
             var parentProperties = TypeDescriptor.GetProperties(_parentNode, true);
             var newProperties = SanitizePropertiesToCopy(_parentNode, parentProperties);

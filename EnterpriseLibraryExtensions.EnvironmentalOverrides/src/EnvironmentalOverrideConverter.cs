@@ -12,15 +12,15 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
     internal class EnvironmentalOverrideConverter : TypeConverter
     {
 		#region Private Classes
-		private class ReflectionSurogateSelector : ISurrogateSelector
+		private class ReflectionSurrogateSelector : ISurrogateSelector
 		{
-			private class ReflectionSurogate : ISerializationSurrogate
+			private class ReflectionSurrogate : ISerializationSurrogate
 			{
 				private Type _t;
 				private FieldInfo[] _fs;
 				private PropertyInfo[] _ps;
 
-				public ReflectionSurogate(Type t)
+				public ReflectionSurrogate(Type t)
 				{
 					_t = t;
 					_fs = _t.GetFields();
@@ -84,7 +84,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 				{
 					if (!type.IsSerializable)
 					{
-						ISerializationSurrogate surrogate = new ReflectionSurogate(type);
+						ISerializationSurrogate surrogate = new ReflectionSurrogate(type);
 						_surrogatesByType[type] = surrogate;
 						selector = this;
 						return surrogate;
@@ -132,7 +132,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
             BinaryFormatter fmt = new BinaryFormatter();
-            fmt.SurrogateSelector = new ReflectionSurogateSelector();
+            fmt.SurrogateSelector = new ReflectionSurrogateSelector();
             fmt.Binder = new OverrideTypesBinder();
             using (MemoryStream ms = new MemoryStream(Convert.FromBase64String((string)value)))
             {
@@ -148,7 +148,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
         {
             BinaryFormatter fmt = new BinaryFormatter();
-            fmt.SurrogateSelector = new ReflectionSurogateSelector();
+            fmt.SurrogateSelector = new ReflectionSurrogateSelector();
             using (MemoryStream ms = new MemoryStream())
             {
                 fmt.Serialize(ms, value);

@@ -24,7 +24,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
             // (NodeMultiplicity.Single). Any number of environment nodes can be added beneath it.
             base.AddUICommand(new ConfigurationUICommand(base.ServiceProvider, Resources.EnvironmentalOverridesNode, string.Format("Add {0} node.", Resources.EnvironmentalOverridesNode), CommandState.Enabled, NodeMultiplicity.Single, addEnvironmentalOverridesCommand, typeof(EnvironmentalOverridesNode), System.Windows.Forms.Shortcut.None, InsertionPoint.New, null), typeof(ConfigurationApplicationNode));
             base.AddDefaultCommands(typeof(EnvironmentalOverridesNode));
-            base.AddMultipleChildNodeCommand(Resources.EnvrionmentNode, string.Format("Add {0} node.", Resources.EnvrionmentNode), typeof(EnvironmentNode),
+            base.AddMultipleChildNodeCommand(Resources.EnvironmentNode, string.Format("Add {0} node.", Resources.EnvironmentNode), typeof(EnvironmentNode),
                                              typeof (EnvironmentalOverridesNode));
             base.AddDefaultCommands(typeof(EnvironmentNode));
         }

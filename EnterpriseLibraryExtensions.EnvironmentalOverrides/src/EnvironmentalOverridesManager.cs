@@ -55,7 +55,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
                         foreach (var key in overrides.Keys)
                         {
                             overrides[key].SetObjectToCopy(key);
-                            overrides[key].SetOverridenValueWithBackup();
+                            overrides[key].SetOverriddenValueWithBackup();
                         }
 
                         rootNode.ConfigurationFile = destinationConfigPath;

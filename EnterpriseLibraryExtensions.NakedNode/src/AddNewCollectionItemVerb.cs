@@ -13,7 +13,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
     /// </summary>
     public class AddNewCollectionItemVerb : IConfigDesignerVerb
     {
-        public List<System.ComponentModel.Design.DesignerVerb> VerbsForCofigurationNode(ConfigurationNode node)
+        public List<System.ComponentModel.Design.DesignerVerb> VerbsForConfigurationNode(ConfigurationNode node)
         {
             List<System.ComponentModel.Design.DesignerVerb> ret = new List<System.ComponentModel.Design.DesignerVerb>();
 

@@ -152,23 +152,23 @@ namespace EnterpriseLibraryExtensions.NakedNode
 		{
 			get
 			{
-				if (!_knownProperties.Contains(propertyName)) return this.UnkownPropertyGet(propertyName);
+				if (!_knownProperties.Contains(propertyName)) return this.UnknownPropertyGet(propertyName);
 				return _propertyValues[propertyName];
 			}
 			set
 			{
 				// For an unknown name the setter throws by default; an override that returns lets
 				// the value still be stored in the table.
-				if (!_knownProperties.Contains(propertyName)) this.UnkownPropertySet(propertyName, value);
+				if (!_knownProperties.Contains(propertyName)) this.UnknownPropertySet(propertyName, value);
 				_propertyValues[propertyName] = value;
 			}
 		}
 
-		protected virtual void UnkownPropertySet(string name, object value)
+		protected virtual void UnknownPropertySet(string name, object value)
 		{
 			throw new InvalidOperationException(string.Format("Unkown property: {0}", name));
 		}
-		protected virtual object UnkownPropertyGet(string name)
+		protected virtual object UnknownPropertyGet(string name)
 		{
 			throw new InvalidOperationException(string.Format("Unkown property: {0}", name));
 		}

@@ -87,7 +87,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
             }
         }
 
-        public void DisableResigtration(Type dataType)
+        public void DisableRegistration(Type dataType)
         {
             if (!_disabledDataTypes.Contains(dataType)) _disabledDataTypes.Add(dataType);
         }

@@ -19,7 +19,7 @@ namespace EnterpriseLibraryExtensions.PasswordParameter
         /// <summary>
         /// Builds a registrar and registers at once, so callers need no instance.
         /// </summary>
-        public static void Registrer(IServiceProvider serviceProvider)
+        public static void Register(IServiceProvider serviceProvider)
         {
             var registrar = new PasswordParameterCommandRegistrar(serviceProvider);
             registrar.Register();

@@ -13,7 +13,7 @@ namespace EnterpriseLibraryExtensions.PasswordParameter
         public override void Register(IServiceProvider serviceProvider)
         {
             // Commands are registered first, so they exist even if the service lookups below fail.
-            PasswordParameterCommandRegistrar.Registrer(serviceProvider);
+            PasswordParameterCommandRegistrar.Register(serviceProvider);
 
             _serviceProvider = serviceProvider;
             this._configurationManagementService = this._serviceProvider.GetService(typeof(IConfigurationManagementService)) as IConfigurationManagementService;

@@ -25,7 +25,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 		{
 			// Commands for the compiler collection are disabled before the base registers its
 			// default child commands.
-			commandRegistrar.DisableResigtration(typeof(CompilerCollection));
+			commandRegistrar.DisableRegistration(typeof(CompilerCollection));
 			base.InitializeCommands(commandRegistrar);
 		}
 	}

@@ -893,9 +893,9 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         protected override void InitializeCommands(EnterpriseLibraryExtensions.NakedNode.NakedNodeCommandRegistrar commandRegistrar)
             {
             // Stops a command being offered for the web services section under this group.
-            commandRegistrar.DisableResigtration(typeof(System.Web.Services.Configuration.WebServicesSection)); // System.Web.Service
+            commandRegistrar.DisableRegistration(typeof(System.Web.Services.Configuration.WebServicesSection)); // System.Web.Service
             // Stops a command being offered for the web controls section under this group.
-            commandRegistrar.DisableResigtration(typeof(WebControlsSection)); // System.Web.UI
+            commandRegistrar.DisableRegistration(typeof(WebControlsSection)); // System.Web.UI
             // The base registration runs after the exclusions, so they are already in place when
             // commands are registered.
             base.InitializeCommands(commandRegistrar);
@@ -1107,7 +1107,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// An unknown name returns null rather than throwing, so a property that was never set
         /// reads as empty.
         /// </summary>
-        protected override object UnkownPropertyGet(string name)
+        protected override object UnknownPropertyGet(string name)
             {
             if (_attributes.ContainsKey(name))
                 {
@@ -1120,7 +1120,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Stores any unmapped property by name. Setting the same name again overwrites the earlier
         /// value, and the store never rejects a name.
         /// </summary>
-        protected override void UnkownPropertySet(string name, object value)
+        protected override void UnknownPropertySet(string name, object value)
             {
             _attributes[name] = value;
             }
@@ -1289,7 +1289,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                 }
             }
 
-        public List<DesignerVerb> VerbsForCofigurationNode(ConfigurationNode o)
+        public List<DesignerVerb> VerbsForConfigurationNode(ConfigurationNode o)
             {
             // Only nodes that wrap an object whose runtime type lives in a namespace starting with
             // "System" get the documentation verb. Every other node gets an empty list, never

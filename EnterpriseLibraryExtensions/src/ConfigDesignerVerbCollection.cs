@@ -48,7 +48,7 @@ namespace EnterpriseLibraryExtensions
                     {
                         foreach (IConfigDesignerVerb verb in _verbs)
                         {
-                            verbs.AddRange(verb.VerbsForCofigurationNode(node).ToArray());
+                            verbs.AddRange(verb.VerbsForConfigurationNode(node).ToArray());
                         }
                     }
                 }

@@ -16,7 +16,7 @@ namespace EnterpriseLibraryExtensions
         /// call.
         /// </summary>
         private static bool DesignVerbsLoaded = false;
-        private static object LoadDesigVerbsLock = new object();
+        private static object LoadDesignVerbsLock = new object();
 
         /// <summary>
         /// Loads any exported verbs
@@ -26,7 +26,7 @@ namespace EnterpriseLibraryExtensions
             // Ensure only first thread enters and initializes class
             if (!DesignVerbsLoaded)
             {
-                lock (LoadDesigVerbsLock)
+                lock (LoadDesignVerbsLock)
                 {
                     // Double-check locking to ensure that only one thread initializes class
                     if (!DesignVerbsLoaded)

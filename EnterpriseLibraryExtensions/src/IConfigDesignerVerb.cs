@@ -13,7 +13,7 @@ namespace EnterpriseLibraryExtensions
         /// For each node yields prescribed designer verbs 
         /// </summary>
         /// <returns>List of verbs to add to node</returns>
-        List<DesignerVerb> VerbsForCofigurationNode(ConfigurationNode node);
+        List<DesignerVerb> VerbsForConfigurationNode(ConfigurationNode node);
     }
 
     /// <summary>
