@@ -16,24 +16,24 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 		{
 			private class ReflectionSurrogate : ISerializationSurrogate
 			{
-				private Type _t;
-				private FieldInfo[] _fs;
-				private PropertyInfo[] _ps;
+				private Type _type;
+				private FieldInfo[] _fields;
+				private PropertyInfo[] _properties;
 
-				public ReflectionSurrogate(Type t)
+				public ReflectionSurrogate(Type type)
 				{
-					_t = t;
-					_fs = _t.GetFields();
-					_ps = _t.GetProperties();
+					_type = type;
+					_fields = _type.GetFields();
+					_properties = _type.GetProperties();
 				}
 
 				public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
 				{
-					foreach (FieldInfo f in _fs)
+					foreach (FieldInfo f in _fields)
 					{
 						info.AddValue(f.Name, f.GetValue(obj));
 					}
-					foreach (PropertyInfo p in _ps)
+					foreach (PropertyInfo p in _properties)
 					{
 						if (p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
 						{
@@ -44,7 +44,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 
 				public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
 				{
-					foreach (PropertyInfo p in _ps)
+					foreach (PropertyInfo p in _properties)
 					{
 						if (!(p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)) continue;
 						object o = info.GetValue(p.Name, p.PropertyType);
@@ -53,7 +53,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 							p.SetValue(obj, o, new object[] {});
 						}
 					}
-					foreach (FieldInfo f in _fs)
+					foreach (FieldInfo f in _fields)
 					{
 						object o = info.GetValue(f.Name, f.FieldType);
 						if (o != null)

@@ -28,9 +28,9 @@ namespace EnterpriseLibraryExtensions.NakedNode
             base.OpenCore(serviceProvider, rootNode, section);
             if (((AppSettingsSection)section).Settings != null)
             {
-                KeyValueCollectionNode kvcn = new KeyValueCollectionNode((AppSettingsSection)section);
-                kvcn.Name = "Application Settings";
-                rootNode.AddNode(kvcn);
+                KeyValueCollectionNode collectionNode = new KeyValueCollectionNode((AppSettingsSection)section);
+                collectionNode.Name = "Application Settings";
+                rootNode.AddNode(collectionNode);
             }
         }
 
@@ -38,11 +38,11 @@ namespace EnterpriseLibraryExtensions.NakedNode
         {
             // Opens the edited application's configuration file again instead of the design-time
             // configuration, and writes the node contents into its appSettings section.
-            ExeConfigurationFileMap ecfm = new ExeConfigurationFileMap();
-            ecfm.ExeConfigFilename = ServiceHelper.GetApplicationConfigurationFile(serviceProvider);
-            Configuration c = ConfigurationManager.OpenMappedExeConfiguration(ecfm, ConfigurationUserLevel.None);
+            ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+            fileMap.ExeConfigFilename = ServiceHelper.GetApplicationConfigurationFile(serviceProvider);
+            Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
 
-            AppSettingsSection sourceSection = c.GetSection("appSettings") as AppSettingsSection;
+            AppSettingsSection sourceSection = configuration.GetSection("appSettings") as AppSettingsSection;
             ConfigurationNode rootNode = ServiceHelper.GetCurrentRootNode(serviceProvider);
             KeyValueCollectionNode collectionNode = rootNode.Hierarchy.FindNodeByType(typeof(KeyValueCollectionNode)) as KeyValueCollectionNode;
 
@@ -57,13 +57,13 @@ namespace EnterpriseLibraryExtensions.NakedNode
             {
                 // Removing the section from this file reverts it to the parent; Mono does not
                 // implement SectionInformation.RevertToParent.
-                c.Sections.Remove("appSettings");
+                configuration.Sections.Remove("appSettings");
             }
 
             // Minimal save mode writes only the values that differ from inherited configuration.
             // Mono writes a collection's <clear/> only in Full mode, so a section that emits one
             // is saved in full (only this section is loaded, so no other is rewritten).
-            c.Save(collectionNode != null && sourceSection.Settings.EmitClear ? ConfigurationSaveMode.Full : ConfigurationSaveMode.Minimal);
+            configuration.Save(collectionNode != null && sourceSection.Settings.EmitClear ? ConfigurationSaveMode.Full : ConfigurationSaveMode.Minimal);
         }
 
         protected override ConfigurationSectionInfo GetConfigurationSectionInfo(IServiceProvider serviceProvider)

@@ -590,9 +590,9 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             base(data, data.EmitClear)
             {
             // Wraps each expression builder entry in read order.
-            foreach (ExpressionBuilder asm in data)
+            foreach (ExpressionBuilder expressionBuilder in data)
                 {
-                base.AddCollectionItem(new RWExpressionBuilder(asm));
+                base.AddCollectionItem(new RWExpressionBuilder(expressionBuilder));
                 }
             }
 
@@ -989,8 +989,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                     {
                     // The new provider is named after the selected type's short name, so adding
                     // the same type twice produces two entries with the same name.
-                    RWProviderSettings rwST = new RWProviderSettings(typeSelector.SelectedType.Name, typeSelector.SelectedType);
-                    base.AddCollectionItem(rwST);
+                    RWProviderSettings rwProviderSettings = new RWProviderSettings(typeSelector.SelectedType.Name, typeSelector.SelectedType);
+                    base.AddCollectionItem(rwProviderSettings);
                     }
                 }
             }
@@ -1262,14 +1262,14 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                 // The page address is built from the wrapped object's full type name. The verb
                 // therefore always points at the concrete runtime type, not the declared type of
                 // the node.
-                string ns = string.Format("http://msdn2.microsoft.com/en-us/library/{0}_properties(VS.80).aspx", o.GetType().FullName);
+                string url = string.Format("http://msdn2.microsoft.com/en-us/library/{0}_properties(VS.80).aspx", o.GetType().FullName);
                 // Any failure to start the browser process is swallowed, so a missing browser or a
                 // blocked launch leaves the editor running and shows no message.
                 try
                     {
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                     p.StartInfo.FileName = @"iexplore.exe";
-                    p.StartInfo.Arguments = ns;
+                    p.StartInfo.Arguments = url;
                     p.Start();
                     }
                 catch

@@ -128,8 +128,8 @@ namespace EnterpriseLibraryExtensions
                 IServiceContainer serviceContainer = serviceProvider.GetService(typeof(IServiceContainer)) as IServiceContainer;
                 if (serviceContainer != null)
                 {
-                    IHostService globActSvc = new HostService();
-                    serviceContainer.AddService(typeof(IHostService), globActSvc);
+                    IHostService svc = new HostService();
+                    serviceContainer.AddService(typeof(IHostService), svc);
                 }
             }
         }
