@@ -395,8 +395,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
                     wrapper.SetValue(_parentNode, property.GetValue(_parentNode));
                 properties.Add(wrapper);            
             }
-            propertiesToOverride = new PropertyDescriptorCollection(properties.ToArray());
-            return propertiesToOverride;
+            return new PropertyDescriptorCollection(properties.ToArray());
         }
 
         private static PropertyDescriptorCollection SanitizePropertiesToCopy(object o, PropertyDescriptorCollection collectedProperties)
@@ -422,8 +421,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
                     }
                 }
             }
-            var newProperties = new PropertyDescriptorCollection(sanitized.ToArray());
-            return newProperties;
+            return new PropertyDescriptorCollection(sanitized.ToArray());
         }
 
         public object GetEditor(Type editorBaseType)

@@ -48,7 +48,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
                     // C:\app\Production Environment\web.config.
                     EnsureDirectoryExists(destinationConfigPath);
 
-                    var overrides = extenderStorageService.GetAllExtendedPropertyValues<EnvironmentalOverride>(node, "Overrides");
+                    var overrides = extenderStorageService.GetAllExtendedPropertyValues<EnvironmentalOverride>(node, EnvironmentNode.OverridesPropertyName);
                     try
                     {
                         recursiveSave = true;
@@ -91,7 +91,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
                 environmentalOverridesSettings = EnvironmentalOverridesSettingsBuilder.Build(serviceProvider, environmentalOverridesNode);
 
             return new ConfigurationSectionInfo(environmentalOverridesNode, environmentalOverridesSettings,
-                                                "enterpriseLibraryExtensions.EnvironmentalOverrides");
+                                                EnvironmentalOverridesSettings.SectionName);
         }
 
         /// <summary>

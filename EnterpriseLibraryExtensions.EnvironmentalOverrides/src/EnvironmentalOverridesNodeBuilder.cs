@@ -24,7 +24,7 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
                 EnvironmentNode node = new EnvironmentNode(eoSettings.Name, eoSettings.Path);
 
                 _extenderStorageService.Load<EnvironmentalOverride>(node,
-                    "Overrides",
+                    EnvironmentNode.OverridesPropertyName,
                     _hierarchy,
                     eoSettings.OverridesByPath,
                     delegate(string s)

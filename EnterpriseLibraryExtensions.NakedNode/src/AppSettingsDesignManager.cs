@@ -50,7 +50,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
             {
                 // Keeps the section's external file attribute the same as the node's, so settings
                 // are written to the same file.
-                sourceSection.File = (string)collectionNode.TheObject.File;
+                sourceSection.File = collectionNode.TheObject.File;
                 collectionNode.CopyTo(sourceSection);
             }
             else if (collectionNode == null)

@@ -28,7 +28,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
 			// The system default encoding is added only when it differs from the five listed ones.
 			if (!values.Contains(Encoding.Default))
 				values.Add(Encoding.Default);
-			return new StandardValuesCollection((ICollection)values.ToArray());
+			return new StandardValuesCollection(values.ToArray());
 		}
 
 		public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
@@ -53,8 +53,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
 			// An empty or null name yields the system default encoding instead of an error.
 			if (val == null || val.Length == 0)
 				return Encoding.Default;
-			Encoding enc = Encoding.GetEncoding(val);
-			return enc;
+			return Encoding.GetEncoding(val);
 		}
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)

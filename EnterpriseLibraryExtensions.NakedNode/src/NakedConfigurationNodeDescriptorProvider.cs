@@ -113,7 +113,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
 				if (typeAttribute != null)
 				{
 					_propertyType = typeAttribute.Type;
-					_internalConverter = (TypeConverter)(Activator.CreateInstance(typeAttribute.TypeConverter) as TypeConverter);
+					_internalConverter = Activator.CreateInstance(typeAttribute.TypeConverter) as TypeConverter;
 				}
 				else
 				{
@@ -348,7 +348,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
 					}
 				}
 
-				return new PropertyDescriptorCollection((PropertyDescriptor[])configurationPropertyDescriptors.ToArray());
+				return new PropertyDescriptorCollection(configurationPropertyDescriptors.ToArray());
 			}
 
 			private void CollectProperties(object theObject, Attribute[] attributes, List<NakedConfigurationNodePropertyDescriptorBase> properties)

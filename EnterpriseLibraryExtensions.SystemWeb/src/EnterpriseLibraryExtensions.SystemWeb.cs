@@ -405,7 +405,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         {
             base.Save(serviceProvider);
 
-            ConfigurationNode rootNode = (ConfigurationNode) ServiceHelper.GetCurrentRootNode(serviceProvider);
+            ConfigurationNode rootNode = ServiceHelper.GetCurrentRootNode(serviceProvider);
             // The system.web settings are saved only when a SystemWebSectionGroupNode exists in
             // the tree. Without one, no system.web sections are written.
             SystemWebSectionGroupNode sysWebNode = rootNode.Hierarchy.FindNodeByType(typeof(SystemWebSectionGroupNode)) as SystemWebSectionGroupNode;
@@ -599,8 +599,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                 if (typeof(ConfigurationSection).IsAssignableFrom(info.PropertyType)
                     && info.GetIndexParameters().Length == 0 && info.PropertyType != typeof(DefaultSection))
                 {
-                   object obj = info.GetValue(sysWeb, new object[0]);
-                   ConfigurationSection section = obj as ConfigurationSection;
+                   ConfigurationSection section = info.GetValue(sysWeb, new object[0]) as ConfigurationSection;
                    if (section != null)
                    {
                        this.RecursiveBuild(section, sysWebNode, info.Name);
@@ -642,12 +641,10 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                     }
                 });
 
-                PropertyInfo[] infos = configuration.GetType().GetProperties();
-                foreach (PropertyInfo info in infos)
+                foreach (PropertyInfo info in configuration.GetType().GetProperties())
                 {
                     if (typeof(ConfigurationElement).IsAssignableFrom(info.PropertyType))
                     {
-                        Type nestedType = nakedNodeTypeFactory.NodeTypeForDataType(info.PropertyType);
                         // Indexer properties are skipped, because GetValue cannot be called on
                         // them without index arguments.
                         if (info.GetIndexParameters().Length == 0)

@@ -176,7 +176,7 @@ namespace EnterpriseLibraryExtensions
         /// </summary>
         public void Load<TProperty>(IExtenderProvider extender, string propertyName, IConfigurationUIHierarchy hierarchy, KeyValueConfigurationCollection propertyValuesByNodePath, Converter<string, TProperty> converter)
         {
-            string rootNodePath = ((ConfigurationNode)hierarchy.RootNode).Path;
+            string rootNodePath = hierarchy.RootNode.Path;
             foreach (KeyValueConfigurationElement elem in propertyValuesByNodePath)
             {
                 ConfigurationNode node = hierarchy.FindNodeByPath(rootNodePath + elem.Key);
@@ -285,7 +285,7 @@ namespace EnterpriseLibraryExtensions
         /// </summary>
         private string ApplicationNodeRelativePathForNode(ConfigurationNode node)
         {
-            string rootNodePath = ((ConfigurationNode)node.Hierarchy.RootNode).Path;
+            string rootNodePath = node.Hierarchy.RootNode.Path;
             return node.Path.Substring(rootNodePath.Length);
         }
 
