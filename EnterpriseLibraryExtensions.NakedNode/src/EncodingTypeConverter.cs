@@ -42,9 +42,9 @@ namespace EnterpriseLibraryExtensions.NakedNode
 			return sourceType == typeof(string);
 		}
 
-			public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-				return destinationType == typeof(string) || destinationType == typeof(Encoding);
+			return destinationType == typeof(string) || destinationType == typeof(Encoding);
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)

@@ -116,8 +116,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         { }
 
         /// <summary>
-        /// The third base argument is false here and true for the forms credentials node. Its
-        /// meaning belongs to the base class.
+        /// The third base argument, canClear, is false here and true for the forms credentials
+        /// node, so this node offers no InheritCollectionItems row.
         /// </summary>
         public CustomErrorsSectionNode(CustomErrorsSection data):base(data, data.Errors.EmitClear, false) 
         {

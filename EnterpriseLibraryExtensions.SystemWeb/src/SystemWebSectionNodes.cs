@@ -505,8 +505,8 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         public AssemblyCollectionNode(AssemblyCollection data) :
             base(data, data.EmitClear, false)
             {
-            // Wraps each assembly entry. The extra false passed to the base constructor sets a
-            // collection option that the other nodes leave at its default.
+            // Wraps each assembly entry. The false passed to the base constructor as canClear
+            // leaves out the InheritCollectionItems row that most collection nodes offer.
             foreach (AssemblyInfo assembly in data)
                 {
                 base.AddCollectionItem(new RWAssembly(assembly));
@@ -702,7 +702,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
 
     #endregion
 
-    #region Web Genral Group Node
+    #region Web General Group Node
 
     /// <summary>
     /// Type converter to convert Provider

@@ -95,13 +95,10 @@ namespace EnterpriseLibraryExtensions
     }
 
     /// <summary>
-    /// Represents a hosting enviorment
+    /// Represents a hosting environment
     /// </summary>
-    public enum Host : int
+    public enum Host
     {
-        /// <summary>
-        /// The explicit values match the int underlying type.
-        /// </summary>
         VisualStudio = 0,
         Console = 1
     }

@@ -19,7 +19,7 @@ namespace EnterpriseLibraryExtensions
         /// </summary>
         event EventHandler<ConfigurationNodeChangedEventArgs> NodeAdded;
         /// <summary>
-        /// Raised when a hierarchy is saved; nothing shown here subscribes to it.
+        /// Raised when a hierarchy is saved.
         /// </summary>
         event EventHandler<HierarchySavedEventArgs> HierarchySaved;
     }
