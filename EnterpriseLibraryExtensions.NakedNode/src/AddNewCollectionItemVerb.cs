@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using Microsoft.Practices.EnterpriseLibrary.Configuration.Design;
 using System.Windows.Forms;
 
@@ -13,9 +14,9 @@ namespace EnterpriseLibraryExtensions.NakedNode
     /// </summary>
     public class AddNewCollectionItemVerb : IConfigDesignerVerb
     {
-        public List<System.ComponentModel.Design.DesignerVerb> VerbsForConfigurationNode(ConfigurationNode node)
+        public List<DesignerVerb> VerbsForConfigurationNode(ConfigurationNode node)
         {
-            List<System.ComponentModel.Design.DesignerVerb> ret = new List<System.ComponentModel.Design.DesignerVerb>();
+            List<DesignerVerb> ret = new List<DesignerVerb>();
 
             if(node is NakedConfigurationNode)
             {
@@ -45,17 +46,17 @@ namespace EnterpriseLibraryExtensions.NakedNode
             IUIService _uiService;
             INakedCollectionNode _collection;
             object _collectionItem;
-            System.ComponentModel.Design.DesignerVerb _verb;
+            DesignerVerb _verb;
 
             public RemoveCollectionItemVerbContainer(IUIService uiService, INakedCollectionNode collection, object element)
             {
                 _collectionItem = element;
                 _uiService = uiService;
                 _collection = collection;
-                _verb = new System.ComponentModel.Design.DesignerVerb(String.Format("Remove {0}", collection.GetCollectionItemHeader(collection.Collection, element)), new EventHandler(DoExecute));
+                _verb = new DesignerVerb(String.Format("Remove {0}", collection.GetCollectionItemHeader(collection.Collection, element)), new EventHandler(DoExecute));
             }
 
-            public System.ComponentModel.Design.DesignerVerb TheVerb
+            public DesignerVerb TheVerb
             {
                 get
                 {
@@ -78,16 +79,16 @@ namespace EnterpriseLibraryExtensions.NakedNode
         {
             IUIService _uiService;
             INakedCollectionNode _collection;
-            System.ComponentModel.Design.DesignerVerb _verb;
+            DesignerVerb _verb;
 
             public AddCollectionItemVerbContainer(IUIService uiService, INakedCollectionNode collection)
             {
                 _uiService = uiService;
                 _collection = collection;
-                _verb = new System.ComponentModel.Design.DesignerVerb(String.Format("Add new {0}", "Item"), new EventHandler(DoExecute));
+                _verb = new DesignerVerb(String.Format("Add new {0}", "Item"), new EventHandler(DoExecute));
             }
 
-            public System.ComponentModel.Design.DesignerVerb TheVerb
+            public DesignerVerb TheVerb
             {
                 get
                 {

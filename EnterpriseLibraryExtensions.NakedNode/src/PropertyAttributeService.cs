@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Reflection;
@@ -12,8 +13,8 @@ namespace EnterpriseLibraryExtensions.NakedNode
     /// </summary>
     class PropertyAttributeService : IPropertyAttributeService
     {
-        System.Collections.Generic.Dictionary<Type, System.Collections.Generic.List<Attribute>> attributesByType = new System.Collections.Generic.Dictionary<Type, System.Collections.Generic.List<Attribute>>();
-        System.Collections.Generic.Dictionary<TypeAndPropertyName, System.Collections.Generic.List<Attribute>> attributesByProperty = new System.Collections.Generic.Dictionary<TypeAndPropertyName, System.Collections.Generic.List<Attribute>>();
+        Dictionary<Type, List<Attribute>> attributesByType = new Dictionary<Type, List<Attribute>>();
+        Dictionary<TypeAndPropertyName, List<Attribute>> attributesByProperty = new Dictionary<TypeAndPropertyName, List<Attribute>>();
 
         /// <summary>
         /// Used as a dictionary key, so equality and hashing come from the default field-by-field
@@ -52,7 +53,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
         {
             if (!attributesByType.ContainsKey(type))
             {
-                attributesByType.Add(type, new System.Collections.Generic.List<Attribute>());
+                attributesByType.Add(type, new List<Attribute>());
             }
             attributesByType[type].Add(att);
         }
@@ -62,7 +63,7 @@ namespace EnterpriseLibraryExtensions.NakedNode
             TypeAndPropertyName tpn = new TypeAndPropertyName(type, propertyName);
             if (!attributesByProperty.ContainsKey(tpn))
             {
-                attributesByProperty.Add(tpn, new System.Collections.Generic.List<Attribute>());
+                attributesByProperty.Add(tpn, new List<Attribute>());
             }
             attributesByProperty[tpn].Add(att);
         }
@@ -72,9 +73,9 @@ namespace EnterpriseLibraryExtensions.NakedNode
         /// property-specific ones. Lookup uses the exact type only, so attributes registered on a
         /// base type are not found for a derived type.
         /// </summary>
-        public System.Collections.Generic.List<Attribute> GetAttributesForProperty(Attribute[] currentAttributes, Type type, string propertyName)
+        public List<Attribute> GetAttributesForProperty(Attribute[] currentAttributes, Type type, string propertyName)
         {
-            System.Collections.Generic.List<Attribute> ret = new System.Collections.Generic.List<Attribute>(currentAttributes);
+            List<Attribute> ret = new List<Attribute>(currentAttributes);
 
             if (attributesByType.ContainsKey(type))
             {

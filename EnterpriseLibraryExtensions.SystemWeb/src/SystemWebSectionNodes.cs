@@ -49,7 +49,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize Property attributes to convert its property to a usable node
         /// </summary>
         /// <param name="propertyAttributeService"></param>
-        protected override void InitializeProperties(EnterpriseLibraryExtensions.NakedNode.IPropertyAttributeService propertyAttributeService)
+        protected override void InitializeProperties(IPropertyAttributeService propertyAttributeService)
             {
             // DefaultProvider gets a drop-down of provider names taken from the provider settings
             // node found in the hierarchy. The value stays a free-text string.
@@ -117,7 +117,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize ContextCommand for this node, registering no command
         /// </summary>
         /// <param name="commandRegistrar">Command registrar for this node</param>
-        protected override void InitializeCommands(EnterpriseLibraryExtensions.NakedNode.NakedNodeCommandRegistrar commandRegistrar)
+        protected override void InitializeCommands(NakedNodeCommandRegistrar commandRegistrar)
             {
             }
 
@@ -125,7 +125,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize Property attributes to convert its property to a usable node
         /// </summary>
         /// <param name="propertyAttributeService"></param>
-        protected override void InitializeProperties(EnterpriseLibraryExtensions.NakedNode.IPropertyAttributeService propertyAttributeService)
+        protected override void InitializeProperties(IPropertyAttributeService propertyAttributeService)
             {
             // The module type is edited as a string through a type picker. The next line limits
             // that picker to IHttpModule implementations, so both attributes are needed together.
@@ -189,7 +189,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
     /// <summary>
     /// Wrapper class for HttpModuleAction
     /// </summary>
-    public class RWHttpModuleAction : EnterpriseLibraryExtensions.NakedNode.CollectionItem<HttpModuleAction>
+    public class RWHttpModuleAction : CollectionItem<HttpModuleAction>
         {
         /// <summary>
         /// Default constructor, do not use
@@ -296,7 +296,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <summary>
         /// Wrapper class for NamespaceInfo
         /// </summary>
-        public class RWNamespace : EnterpriseLibraryExtensions.NakedNode.CollectionItem<NamespaceInfo>
+        public class RWNamespace : CollectionItem<NamespaceInfo>
             {
             /// <summary>
             /// Default constructor, do not use
@@ -425,7 +425,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <summary>
         /// Wrapper class for ProfilePropertySettings
         /// </summary>
-        public class RWPropertySettings : EnterpriseLibraryExtensions.NakedNode.CollectionItem<ProfilePropertySettings>
+        public class RWPropertySettings : CollectionItem<ProfilePropertySettings>
             {
             /// <summary>
             /// Default constructor, do not use
@@ -537,7 +537,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <summary>
         /// Wrapper class for AssemblyInfo
         /// </summary>
-        public class RWAssembly : EnterpriseLibraryExtensions.NakedNode.CollectionItem<AssemblyInfo>
+        public class RWAssembly : CollectionItem<AssemblyInfo>
             {
             /// <summary>
             /// Default constructor, do not use
@@ -620,7 +620,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <summary>
         /// Wrapper class for ExpressionBuilder
         /// </summary>
-        public class RWExpressionBuilder : EnterpriseLibraryExtensions.NakedNode.CollectionItem<ExpressionBuilder>
+        public class RWExpressionBuilder : CollectionItem<ExpressionBuilder>
             {
             /// <summary>
             /// Default constructor, do not use
@@ -823,7 +823,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <summary>
         /// Wrapper class for ProfileSettings
         /// </summary>
-        public class RWProfileSettings : EnterpriseLibraryExtensions.NakedNode.CollectionItem<ProfileSettings>
+        public class RWProfileSettings : CollectionItem<ProfileSettings>
             {
             /// <summary>
             /// Default constructor, do not use
@@ -890,7 +890,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize ContextCommand for this node, disabling unwanted command
         /// </summary>
         /// <param name="commandRegistrar">Command registrar for this node</param>
-        protected override void InitializeCommands(EnterpriseLibraryExtensions.NakedNode.NakedNodeCommandRegistrar commandRegistrar)
+        protected override void InitializeCommands(NakedNodeCommandRegistrar commandRegistrar)
             {
             // Stops a command being offered for the web services section under this group.
             commandRegistrar.DisableRegistration(typeof(System.Web.Services.Configuration.WebServicesSection)); // System.Web.Service
@@ -931,7 +931,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize Property attributes to convert its property to a usable node
         /// </summary>
         /// <param name="propertyAttributeService"></param>
-        protected override void InitializeProperties(EnterpriseLibraryExtensions.NakedNode.IPropertyAttributeService propertyAttributeService)
+        protected override void InitializeProperties(IPropertyAttributeService propertyAttributeService)
             {
             // No extra attributes are added, so the section's properties are shown as the base
             // node presents them.
@@ -1023,11 +1023,11 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize Property attributes to convert its property to a usable node
         /// </summary>
         /// <param name="propertyAttributeService"></param>
-        protected override void InitializeProperties(EnterpriseLibraryExtensions.NakedNode.IPropertyAttributeService propertyAttributeService)
+        protected override void InitializeProperties(IPropertyAttributeService propertyAttributeService)
             {
             // The provider Type property is shown through a Type converter and a type picker. The
             // picker is limited to ProviderBase subclasses by the attribute after it.
-            propertyAttributeService.AddAttributeForProperty(typeof(ProviderSettings), "Type", new EnterpriseLibraryExtensions.NakedNode.TypeAttribute(typeof(Type), typeof(TypeTypeConverter)));
+            propertyAttributeService.AddAttributeForProperty(typeof(ProviderSettings), "Type", new TypeAttribute(typeof(Type), typeof(TypeTypeConverter)));
 
             propertyAttributeService.AddAttributeForProperty(typeof(ProviderSettings), "Type", new EditorAttribute(typeof(TypeSelectorEditor), typeof(UITypeEditor)));
             propertyAttributeService.AddAttributeForProperty(typeof(ProviderSettings), "Type", new BaseTypeAttribute(typeof(ProviderBase)));
@@ -1038,7 +1038,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
     /// <summary>
     /// Wrapper class for ProviderSettings
     /// </summary>
-    public class RWProviderSettings : EnterpriseLibraryExtensions.NakedNode.CollectionItem<ProviderSettings>
+    public class RWProviderSettings : CollectionItem<ProviderSettings>
         {
         /// <summary>
         /// Holds values for property names that the wrapped ProviderSettings does not expose, kept
@@ -1168,7 +1168,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// Initialize Property attributes to convert its property to a usable node
         /// </summary>
         /// <param name="propertyAttributeService"></param>
-        protected override void InitializeProperties(EnterpriseLibraryExtensions.NakedNode.IPropertyAttributeService propertyAttributeService)
+        protected override void InitializeProperties(IPropertyAttributeService propertyAttributeService)
             {
             // Both the tag type and the mapped tag type are picked as strings from Control
             // subclasses. Each property needs both the editor and the base type attribute.
@@ -1204,7 +1204,7 @@ namespace EnterpriseLibraryExtensions.SystemWeb
         /// <summary>
         /// Wrapper class for TagMapInfo
         /// </summary>
-        public class RWTagMap : EnterpriseLibraryExtensions.NakedNode.CollectionItem<TagMapInfo>
+        public class RWTagMap : CollectionItem<TagMapInfo>
             {
             /// <summary>
             /// Default constructor, do not use
