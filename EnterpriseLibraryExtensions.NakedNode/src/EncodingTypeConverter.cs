@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.ComponentModel;
 using System.Globalization;
-using System.Collections;
 
 namespace EnterpriseLibraryExtensions.NakedNode
 {
