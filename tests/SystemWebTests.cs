@@ -27,10 +27,15 @@ namespace EnterpriseLibraryExtensions.Tests
         {
             string file = TestFiles.WriteConfig(
                 "<system.web><customErrors mode=\"On\"><error statusCode=\"404\" redirect=\"notfound.aspx\" /></customErrors>" +
-                "<urlMappings><add url=\"~/old.aspx\" mappedUrl=\"~/new.aspx\" /></urlMappings></system.web>");
+                "<urlMappings><add url=\"~/old.aspx\" mappedUrl=\"~/new.aspx\" /></urlMappings>" +
+                "<httpRuntime executionTimeout=\"90\" maxRequestLength=\"8192\" /></system.web>");
             EditorHost host = HostDriver.Start(file);
             ConfigurationNode systemWeb = host.Hierarchy.RootNode.Nodes["SystemWeb setting"];
             ConfigurationNode customErrors = systemWeb.Nodes["CustomErrors"];
+            ConfigurationNode httpRuntime = systemWeb.Nodes["HttpRuntime"];
+
+            Assert.Equal(TimeSpan.FromSeconds(90), HostDriver.Row(httpRuntime, "(general)", "ExecutionTimeout").GetValue(httpRuntime));
+            HostDriver.Row(httpRuntime, "(general)", "MaxRequestLength").SetValue(httpRuntime, 16384);
 
             HostDriver.Row(customErrors, "(general)", "DefaultRedirect").SetValue(customErrors, "sorry.aspx");
             HostDriver.Click(host, customErrors, "Add new Item");
@@ -42,6 +47,8 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Equal("sorry.aspx", (string)saved.Attribute("defaultRedirect"));
             Assert.Equal(new[] { "404=notfound.aspx", "500=oops.aspx" }, saved.Elements("error").Select(e => (string)e.Attribute("statusCode") + "=" + (string)e.Attribute("redirect")));
             Assert.NotNull(SystemWeb(file).Element("urlMappings"));
+            Assert.Equal("16384", (string)SystemWeb(file).Element("httpRuntime").Attribute("maxRequestLength"));
+            Assert.Equal("90", (string)SystemWeb(file).Element("httpRuntime").Attribute("executionTimeout"));
         }
     
         [Fact]

@@ -134,7 +134,9 @@ namespace EnterpriseLibraryExtensions.NakedNode
 					{
 						return (a is TypeConverterAttribute);
 					}) as TypeConverterAttribute;
-					if (conversionAttribute != null)
+					// A converter named without its assembly is left to the base Converter, which
+					// looks it up in the assembly of the component type.
+					if (conversionAttribute != null && Type.GetType(conversionAttribute.ConverterTypeName) != null)
 					{
 						_converter = Activator.CreateInstance(Type.GetType(conversionAttribute.ConverterTypeName)) as TypeConverter;
 					}
