@@ -28,14 +28,19 @@ namespace EnterpriseLibraryExtensions.Tests
             string file = TestFiles.WriteConfig(
                 "<system.web><customErrors mode=\"On\"><error statusCode=\"404\" redirect=\"notfound.aspx\" /></customErrors>" +
                 "<urlMappings><add url=\"~/old.aspx\" mappedUrl=\"~/new.aspx\" /></urlMappings>" +
-                "<httpRuntime executionTimeout=\"90\" maxRequestLength=\"8192\" /></system.web>");
+                "<httpRuntime executionTimeout=\"90\" maxRequestLength=\"8192\" />" +
+                "<clientTarget><add alias=\"ie5\" userAgent=\"Mozilla/4.0 (compatible; MSIE 5.5; Windows NT 4.0)\" /></clientTarget></system.web>");
             EditorHost host = HostDriver.Start(file);
             ConfigurationNode systemWeb = host.Hierarchy.RootNode.Nodes["SystemWeb setting"];
             ConfigurationNode customErrors = systemWeb.Nodes["CustomErrors"];
             ConfigurationNode httpRuntime = systemWeb.Nodes["HttpRuntime"];
+            ConfigurationNode clientTarget = systemWeb.Nodes["ClientTarget"];
 
             Assert.Equal(TimeSpan.FromSeconds(90), HostDriver.Row(httpRuntime, "(general)", "ExecutionTimeout").GetValue(httpRuntime));
             HostDriver.Row(httpRuntime, "(general)", "MaxRequestLength").SetValue(httpRuntime, 16384);
+            HostDriver.Click(host, clientTarget, "Add new Item");
+            HostDriver.Row(clientTarget, "1. ", "Alias").SetValue(clientTarget, "mine");
+            HostDriver.Row(clientTarget, "1. mine", "UserAgent").SetValue(clientTarget, "Mine/1.0");
 
             HostDriver.Row(customErrors, "(general)", "DefaultRedirect").SetValue(customErrors, "sorry.aspx");
             HostDriver.Click(host, customErrors, "Add new Item");
@@ -49,6 +54,7 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.NotNull(SystemWeb(file).Element("urlMappings"));
             Assert.Equal("16384", (string)SystemWeb(file).Element("httpRuntime").Attribute("maxRequestLength"));
             Assert.Equal("90", (string)SystemWeb(file).Element("httpRuntime").Attribute("executionTimeout"));
+            Assert.Equal(new[] { "ie5", "mine" }, SystemWeb(file).Element("clientTarget").Elements("add").Select(e => (string)e.Attribute("alias")));
         }
     
         [Fact]

@@ -503,10 +503,12 @@ namespace EnterpriseLibraryExtensions.SystemWeb
             // first, we build a dictionary of properties
             Dictionary<string, PropertyInformation> targetProperties = new Dictionary<string, PropertyInformation>();
             // The keys are the property names of the destination element. A name that appears
-            // twice would throw here.
+            // twice would throw here; a default collection that Mono names null is left out, as
+            // the source lookup below does not find it either.
             foreach (PropertyInformation prop in dest.ElementInformation.Properties) 
             {
-                targetProperties.Add(prop.Name, prop);
+                if (prop.Name != null)
+                    targetProperties.Add(prop.Name, prop);
             }
 
             ConfigurationPropertyAttribute attribute = null;
