@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -43,6 +44,18 @@ namespace EnterpriseLibraryExtensions.Tests
         private static void Choose(PropertyDescriptor overrides, ConfigurationNode node, string caption)
         {
             overrides.SetValue(node, overrides.Converter.ConvertFrom(new HostDriver.Context(node, overrides), null, caption));
+        }
+
+        /// <summary>
+        /// Adds the overrides node and overrides that system.web node for Production Environment.
+        /// </summary>
+        private static object OverrideSystemWeb(EditorHost host, string section)
+        {
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
+            ConfigurationNode node = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes[section];
+            PropertyDescriptor overrides = Overrides(host, node);
+            Choose(overrides, node, "Override properties");
+            return overrides.GetValue(node);
         }
 
         private static string[] AppSettings(string file)
@@ -102,11 +115,7 @@ namespace EnterpriseLibraryExtensions.Tests
             string identity = "<identity impersonate=\"true\" userName=\"bob\" password=\"secret\" />";
             string file = TestFiles.WriteConfig("<system.web>" + identity + "</system.web>");
             EditorHost host = HostDriver.Start(file);
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
-            ConfigurationNode node = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Identity"];
-            PropertyDescriptor overrides = Overrides(host, node);
-            Choose(overrides, node, "Override properties");
-            object environment = overrides.GetValue(node);
+            object environment = OverrideSystemWeb(host, "Identity");
             TypeDescriptor.GetProperties(environment)["UserName"].SetValue(environment, "prod");
             Assert.Empty(host.Save());
             // Mono leaves the identity section out of the saved file (README); it is put back as the user has it.
@@ -118,6 +127,21 @@ namespace EnterpriseLibraryExtensions.Tests
             ConfigurationNode reopenedNode = reopened.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes["Identity"];
             object reopenedEnvironment = Overrides(reopened, reopenedNode).GetValue(reopenedNode);
             Assert.Equal("prod", TypeDescriptor.GetProperties(reopenedEnvironment)["UserName"].GetValue(reopenedEnvironment));
+        }
+
+        [Fact]
+        public void AnOverriddenSessionStateIsWrittenToTheEnvironmentsFileOnEverySave()
+        {
+            string file = TestFiles.WriteConfig("<system.web><sessionState mode=\"InProc\" timeout=\"30\" /></system.web>");
+            EditorHost host = HostDriver.Start(file);
+            object environment = OverrideSystemWeb(host, "SessionState");
+            TypeDescriptor.GetProperties(environment)["Timeout"].SetValue(environment, TimeSpan.FromMinutes(45));
+            Assert.Empty(host.Save());
+            Assert.Empty(host.Save());
+
+            Assert.Equal("30", (string)XDocument.Load(file).Root.Element("system.web").Element("sessionState").Attribute("timeout"));
+            string environmentFile = Path.Combine(Path.GetDirectoryName(file), "Production Environment", "app.config");
+            Assert.Equal("45", (string)XDocument.Load(environmentFile).Root.Element("system.web").Element("sessionState").Attribute("timeout"));
         }
 
         private static string[] OverridesRows(ConfigurationNode node)

@@ -108,11 +108,12 @@ namespace EnterpriseLibraryExtensions.EnvironmentalOverrides
 
             /// <summary>
             /// The node's current value is stored as a backup before the overridden value is
-            /// written. SetBackupBack restores it after the environment file is written.
+            /// written. SetBackupBack restores it after the environment file is written. A value
+            /// equal to the node's is not set, as a node may refuse the value it holds.
             /// </summary>
             public void SetNewValueAndBackupOld(object component)
             {
-                if (newValue != NoValuePlaceholder)
+                if (newValue != NoValuePlaceholder && !Equals(newValue, _parentDescriptor.GetValue(component)))
                 {
                     _override.SetBackupValue(Key, _parentDescriptor.GetValue(component));
                     _parentDescriptor.SetValue(component, newValue);
