@@ -136,9 +136,10 @@ namespace EnterpriseLibraryExtensions.NakedNode
 					}) as TypeConverterAttribute;
 					// A converter named without its assembly is left to the base Converter, which
 					// looks it up in the assembly of the component type.
-					if (conversionAttribute != null && Type.GetType(conversionAttribute.ConverterTypeName) != null)
+					Type converterType = conversionAttribute == null ? null : Type.GetType(conversionAttribute.ConverterTypeName);
+					if (converterType != null)
 					{
-						_converter = Activator.CreateInstance(Type.GetType(conversionAttribute.ConverterTypeName)) as TypeConverter;
+						_converter = Activator.CreateInstance(converterType) as TypeConverter;
 					}
 				}
 
