@@ -47,11 +47,10 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         /// <summary>
-        /// Adds the overrides node and overrides that system.web node for Production Environment.
+        /// Overrides that system.web node for Production Environment, once the overrides node is added.
         /// </summary>
         private static object OverrideSystemWeb(EditorHost host, string section)
         {
-            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
             ConfigurationNode node = host.Hierarchy.RootNode.Nodes["SystemWeb setting"].Nodes[section];
             PropertyDescriptor overrides = Overrides(host, node);
             Choose(overrides, node, "Override properties");
@@ -115,6 +114,7 @@ namespace EnterpriseLibraryExtensions.Tests
             string identity = "<identity impersonate=\"true\" userName=\"bob\" password=\"secret\" />";
             string file = TestFiles.WriteConfig("<system.web>" + identity + "</system.web>");
             EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
             object environment = OverrideSystemWeb(host, "Identity");
             TypeDescriptor.GetProperties(environment)["UserName"].SetValue(environment, "prod");
             Assert.Empty(host.Save());
@@ -130,18 +130,26 @@ namespace EnterpriseLibraryExtensions.Tests
         }
 
         [Fact]
-        public void AnOverriddenSessionStateIsWrittenToTheEnvironmentsFileOnEverySave()
+        public void OverriddenSessionStateAndFormsAreWrittenToTheEnvironmentsFileOnEverySave()
         {
-            string file = TestFiles.WriteConfig("<system.web><sessionState mode=\"InProc\" timeout=\"30\" /></system.web>");
+            string file = TestFiles.WriteConfig("<system.web><sessionState mode=\"InProc\" timeout=\"30\" />" +
+                "<authentication mode=\"Forms\"><forms loginUrl=\"signin.aspx\" timeout=\"20\" /></authentication></system.web>");
             EditorHost host = HostDriver.Start(file);
+            HostDriver.Click(host, host.Hierarchy.RootNode, "Environmental Overrides");
             object environment = OverrideSystemWeb(host, "SessionState");
             TypeDescriptor.GetProperties(environment)["Timeout"].SetValue(environment, TimeSpan.FromMinutes(45));
+            object formsEnvironment = OverrideSystemWeb(host, "Authentication");
+            TypeDescriptor.GetProperties(formsEnvironment)["Timeout"].SetValue(formsEnvironment, TimeSpan.FromMinutes(45));
             Assert.Empty(host.Save());
             Assert.Empty(host.Save());
 
-            Assert.Equal("30", (string)XDocument.Load(file).Root.Element("system.web").Element("sessionState").Attribute("timeout"));
+            XElement main = XDocument.Load(file).Root.Element("system.web");
+            Assert.Equal("30", (string)main.Element("sessionState").Attribute("timeout"));
+            Assert.Equal("20", (string)main.Element("authentication").Element("forms").Attribute("timeout"));
             string environmentFile = Path.Combine(Path.GetDirectoryName(file), "Production Environment", "app.config");
-            Assert.Equal("45", (string)XDocument.Load(environmentFile).Root.Element("system.web").Element("sessionState").Attribute("timeout"));
+            XElement production = XDocument.Load(environmentFile).Root.Element("system.web");
+            Assert.Equal("45", (string)production.Element("sessionState").Attribute("timeout"));
+            Assert.Equal("45", (string)production.Element("authentication").Element("forms").Attribute("timeout"));
         }
 
         private static string[] OverridesRows(ConfigurationNode node)

@@ -29,18 +29,21 @@ namespace EnterpriseLibraryExtensions.Tests
                 "<system.web><customErrors mode=\"On\"><error statusCode=\"404\" redirect=\"notfound.aspx\" /></customErrors>" +
                 "<urlMappings><add url=\"~/old.aspx\" mappedUrl=\"~/new.aspx\" /></urlMappings>" +
                 "<httpRuntime executionTimeout=\"90\" maxRequestLength=\"8192\" />" +
-                "<clientTarget><add alias=\"ie5\" userAgent=\"Mozilla/4.0 (compatible; MSIE 5.5; Windows NT 4.0)\" /></clientTarget></system.web>");
+                "<clientTarget><add alias=\"ie5\" userAgent=\"Mozilla/4.0 (compatible; MSIE 5.5; Windows NT 4.0)\" /></clientTarget>" +
+                "<authentication mode=\"Forms\"><forms loginUrl=\"signin.aspx\" timeout=\"20\" name=\".MYAUTH\" /><passport redirectUrl=\"away.htm\" /></authentication></system.web>");
             EditorHost host = HostDriver.Start(file);
             ConfigurationNode systemWeb = host.Hierarchy.RootNode.Nodes["SystemWeb setting"];
             ConfigurationNode customErrors = systemWeb.Nodes["CustomErrors"];
             ConfigurationNode httpRuntime = systemWeb.Nodes["HttpRuntime"];
             ConfigurationNode clientTarget = systemWeb.Nodes["ClientTarget"];
+            ConfigurationNode authentication = systemWeb.Nodes["Authentication"];
 
             Assert.Equal(TimeSpan.FromSeconds(90), HostDriver.Row(httpRuntime, "(general)", "ExecutionTimeout").GetValue(httpRuntime));
             HostDriver.Row(httpRuntime, "(general)", "MaxRequestLength").SetValue(httpRuntime, 16384);
             HostDriver.Click(host, clientTarget, "Add new Item");
             HostDriver.Row(clientTarget, "1. ", "Alias").SetValue(clientTarget, "mine");
             HostDriver.Row(clientTarget, "1. mine", "UserAgent").SetValue(clientTarget, "Mine/1.0");
+            HostDriver.Row(authentication, "Forms authentication", "Timeout").SetValue(authentication, TimeSpan.FromMinutes(50));
 
             HostDriver.Row(customErrors, "(general)", "DefaultRedirect").SetValue(customErrors, "sorry.aspx");
             HostDriver.Click(host, customErrors, "Add new Item");
@@ -55,6 +58,9 @@ namespace EnterpriseLibraryExtensions.Tests
             Assert.Equal("16384", (string)SystemWeb(file).Element("httpRuntime").Attribute("maxRequestLength"));
             Assert.Equal("90", (string)SystemWeb(file).Element("httpRuntime").Attribute("executionTimeout"));
             Assert.Equal(new[] { "ie5", "mine" }, SystemWeb(file).Element("clientTarget").Elements("add").Select(e => (string)e.Attribute("alias")));
+            XElement forms = SystemWeb(file).Element("authentication").Element("forms");
+            Assert.Equal(new[] { "signin.aspx", ".MYAUTH", "50" }, new[] { "loginUrl", "name", "timeout" }.Select(name => (string)forms.Attribute(name)));
+            Assert.Equal("away.htm", (string)SystemWeb(file).Element("authentication").Element("passport").Attribute("redirectUrl"));
         }
     
         [Fact]

@@ -557,7 +557,16 @@ namespace EnterpriseLibraryExtensions.SystemWeb
                                 }
                             }
                             else if (sourceProperty.Value != targetProperties[sourceProperty.Name].Value)
-                                targetProperties[sourceProperty.Name].Value = sourceProperty.Value;
+                            {
+                                // Mono marks an element modified only through its own setter, and a
+                                // Minimal save leaves out a nested element that is not modified. A
+                                // property with no setter, or whose value is kept in another type
+                                // (Mono's globalization encodings), is set as before.
+                                if (info.CanWrite && info.PropertyType.IsInstanceOfType(sourceProperty.Value))
+                                    info.SetValue(dest, sourceProperty.Value, null);
+                                else
+                                    targetProperties[sourceProperty.Name].Value = sourceProperty.Value;
+                            }
                         }
                     }
                 }
